@@ -1,0 +1,70 @@
+using System;
+using System.Net.Sockets;
+using System.Windows.Forms;
+
+namespace WindowsGame1
+{
+    public class ServerConnect
+    {
+        public TcpClient clientSocket;
+        public NetworkStream serverStream;
+        public NetworkStream serverStreamUDP;
+        public UdpClient clientSocketUDP;
+        public int mainPort = 43000;
+        public string serverIP = "203.0.113.10";
+        public bool connectStatus = true;
+        public bool communicateStatus = true;
+        public ServerConnect()
+        {
+            try
+            {
+                clientSocket = new TcpClient();
+                serverStream = null;
+                clientSocket.Connect(serverIP, mainPort);
+                serverStream = clientSocket.GetStream();
+                clientSocketUDP = new UdpClient();
+                serverStreamUDP = null;
+            }
+            catch (Exception se)
+            {
+                connectStatus = false;
+                Console.WriteLine(se.ToString());
+            }
+        }
+        public void closeConnection()
+        {
+            clientSocket.Close();
+        }
+        public void hostRequest(Command cm)
+        {
+            if (this != null && connectStatus != false)
+            {
+                byte[] buff = cm.Serialize();
+                serverStream.Write(buff, 0, buff.Length);
+                serverStream.Flush();
+                Console.WriteLine("Send");
+            }
+        }
+        public void hostRequestUDP(Command cm)
+        {
+            byte[] buff = cm.Serialize();
+            clientSocketUDP.Send(buff, buff.Length, serverIP, mainPort);
+        }
+        public Command getHostResponse()
+        {
+            if (this != null && connectStatus != false)
+            {
+                byte[] cmd = new byte[1048576];
+                int received = serverStream.Read(cmd, 0, cmd.Length);
+                if (received != 0)
+                {
+                    Command command = new Command(cmd);
+                    communicateStatus = true;
+                    Console.WriteLine("Listen");
+                    return command;
+                }
+            }
+            return null;
+        }
+    }
+}
