@@ -70,6 +70,8 @@ namespace WindowsGame1
         Synchronize_Deck,
         Go_To_Lobby,
         Out_of_Lobby,
-        Get_Host_List
+        Get_Host_List,
+        End_Game = 1,
+        Done_Process = 2
     }
 }

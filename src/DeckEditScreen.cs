@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -16,6 +15,7 @@ using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;
 using System.Net;
+using NeoLabel = TomShane.Neoforce.Controls.Label;
 
 namespace WindowsGame1
 {
@@ -78,8 +78,8 @@ namespace WindowsGame1
         private Texture2D cardZoneHighlightTexture;
         private Texture2D cardBackTexture;
 
-        Label pageCurrent;
-        Label pageMax;
+        NeoLabel pageCurrent;
+        NeoLabel pageMax;
 
         private ContentManager Content;
 
@@ -122,7 +122,7 @@ namespace WindowsGame1
             richTextBox1.Width = 210;
 
             richTextBox1.Anchor = Anchors.Left | Anchors.Right | Anchors.Bottom | Anchors.Top;
-            richTextBox1.Mode = TextBoxMode.Multiline;
+            richTextBox1.Mode = TomShane.Neoforce.Controls.TextBoxMode.Multiline;
             richTextBox1.TextColor = Microsoft.Xna.Framework.Color.White;
             richTextBox1.ReadOnly = true;
             richTextBox1.WordWrap = true;
@@ -138,7 +138,7 @@ namespace WindowsGame1
             richTextBox2.Width = 210;
 
             richTextBox2.Anchor = Anchors.Left | Anchors.Right | Anchors.Bottom | Anchors.Top;
-            richTextBox2.Mode = TextBoxMode.Multiline;
+            richTextBox2.Mode = TomShane.Neoforce.Controls.TextBoxMode.Multiline;
             richTextBox2.TextColor = Microsoft.Xna.Framework.Color.White;
             richTextBox2.ReadOnly = true;
             richTextBox2.WordWrap = true;
@@ -215,7 +215,7 @@ namespace WindowsGame1
             cardSearchPanel.Color = Microsoft.Xna.Framework.Color.Transparent;
 
             #region form tìm kiếm
-            Label lblName = new Label(Manager);
+            NeoLabel lblName = new NeoLabel(Manager);
             lblName.Init();
             cardSearchPanel.Add(lblName);
             lblName.Left = 10;
@@ -223,7 +223,7 @@ namespace WindowsGame1
             lblName.Text = "Name:";
             lblName.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            Label lblCardNo = new Label(Manager);
+            NeoLabel lblCardNo = new NeoLabel(Manager);
             lblCardNo.Init();
             cardSearchPanel.Add(lblCardNo);
             lblCardNo.Left = lblName.Left;
@@ -231,7 +231,7 @@ namespace WindowsGame1
             lblCardNo.Text = "Card No.:";
             lblCardNo.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            Label lblKeyword = new Label(Manager);
+            NeoLabel lblKeyword = new NeoLabel(Manager);
             lblKeyword.Init();
             cardSearchPanel.Add(lblKeyword);
             lblKeyword.Left = lblName.Left;
@@ -239,7 +239,7 @@ namespace WindowsGame1
             lblKeyword.Text = "Keyword:";
             lblKeyword.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            Label lblPower = new Label(Manager);
+            NeoLabel lblPower = new NeoLabel(Manager);
             lblPower.Init();
             cardSearchPanel.Add(lblPower);
             lblPower.Left = lblName.Left;
@@ -247,7 +247,7 @@ namespace WindowsGame1
             lblPower.Text = "Power:";
             lblPower.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            Label lblSoul = new Label(Manager);
+            NeoLabel lblSoul = new NeoLabel(Manager);
             lblSoul.Init();
             cardSearchPanel.Add(lblSoul);
             lblSoul.Left = lblName.Left;
@@ -255,7 +255,7 @@ namespace WindowsGame1
             lblSoul.Text = "Soul:";
             lblSoul.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            Label lblTrait1 = new Label(Manager);
+            NeoLabel lblTrait1 = new NeoLabel(Manager);
             lblTrait1.Init();
             cardSearchPanel.Add(lblTrait1);
             lblTrait1.Left = lblName.Left;
@@ -263,7 +263,7 @@ namespace WindowsGame1
             lblTrait1.Text = "Trait 1:";
             lblTrait1.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            Label lblType = new Label(Manager);
+            NeoLabel lblType = new NeoLabel(Manager);
             lblType.Init();
             cardSearchPanel.Add(lblType);
             lblType.Left = 180;
@@ -271,7 +271,7 @@ namespace WindowsGame1
             lblType.Text = "Type:";
             lblType.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            Label lblColor = new Label(Manager);
+            NeoLabel lblColor = new NeoLabel(Manager);
             lblColor.Init();
             cardSearchPanel.Add(lblColor);
             lblColor.Left = lblType.Left;
@@ -279,7 +279,7 @@ namespace WindowsGame1
             lblColor.Text = "Color:";
             lblColor.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            Label lblLevel = new Label(Manager);
+            NeoLabel lblLevel = new NeoLabel(Manager);
             lblLevel.Init();
             cardSearchPanel.Add(lblLevel);
             lblLevel.Left = lblType.Left;
@@ -287,7 +287,7 @@ namespace WindowsGame1
             lblLevel.Text = "Level:";
             lblLevel.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            Label lblCost = new Label(Manager);
+            NeoLabel lblCost = new NeoLabel(Manager);
             lblCost.Init();
             cardSearchPanel.Add(lblCost);
             lblCost.Left = lblType.Left;
@@ -295,7 +295,7 @@ namespace WindowsGame1
             lblCost.Text = "Cost:";
             lblCost.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            Label lblTrigger = new Label(Manager);
+            NeoLabel lblTrigger = new NeoLabel(Manager);
             lblTrigger.Init();
             cardSearchPanel.Add(lblTrigger);
             lblTrigger.Left = lblType.Left;
@@ -303,7 +303,7 @@ namespace WindowsGame1
             lblTrigger.Text = "Trigger:";
             lblTrigger.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            Label lblTrait2 = new Label(Manager);
+            NeoLabel lblTrait2 = new NeoLabel(Manager);
             lblTrait2.Init();
             cardSearchPanel.Add(lblTrait2);
             lblTrait2.Left = lblType.Left;
@@ -311,7 +311,7 @@ namespace WindowsGame1
             lblTrait2.Text = "Trait 2:";
             lblTrait2.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            pageCurrent = new Label(Manager);
+            pageCurrent = new NeoLabel(Manager);
             pageCurrent.Init();
             cardSearchPanel.Add(pageCurrent);
             pageCurrent.Left = 160;
@@ -319,7 +319,7 @@ namespace WindowsGame1
             pageCurrent.Text = "0";
             pageCurrent.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            pageMax = new Label(Manager);
+            pageMax = new NeoLabel(Manager);
             pageMax.Init();
             cardSearchPanel.Add(pageMax);
             pageMax.Left = 190;
@@ -327,7 +327,7 @@ namespace WindowsGame1
             pageMax.Text = "0";
             pageMax.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            Label lblPage2 = new Label(Manager);
+            NeoLabel lblPage2 = new NeoLabel(Manager);
             lblPage2.Init();
             cardSearchPanel.Add(lblPage2);
             lblPage2.Left = 180;
@@ -580,8 +580,8 @@ namespace WindowsGame1
                 cardSearchImgList[i].Image = cardBackTexture;
                 cardSearchImgList[i].SizeMode = SizeMode.Stretched;
                 cardSearchImgList[i].AllowDragDrop = true;
-                cardSearchImgList[i].Drag += new MouseEventHandler(DeckEditScreen_Drag);
-                cardSearchImgList[i].Drop += new MouseEventHandler(DeckEditScreen_Drop);
+                cardSearchImgList[i].Drag += new TomShane.Neoforce.Controls.MouseEventHandler(DeckEditScreen_Drag);
+                cardSearchImgList[i].Drop += new TomShane.Neoforce.Controls.MouseEventHandler(DeckEditScreen_Drop);
             }
 
             cardSearchImg1.Top = cardSearchImg2.Top = cardSearchImg3.Top = cardSearchImg4.Top = 220;
@@ -606,18 +606,18 @@ namespace WindowsGame1
             cardSearchImg11.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
             cardSearchImg12.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
 
-            cardSearchImg1.MousePress += new MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg2.MousePress += new MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg3.MousePress += new MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg4.MousePress += new MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg5.MousePress += new MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg6.MousePress += new MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg7.MousePress += new MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg8.MousePress += new MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg9.MousePress += new MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg10.MousePress += new MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg11.MousePress += new MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg12.MousePress += new MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg1.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg2.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg3.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg4.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg5.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg6.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg7.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg8.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg9.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg10.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg11.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg12.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
             #endregion
 
             Button btnClear = new Button(Manager);
@@ -691,7 +691,7 @@ namespace WindowsGame1
 
             sortMode.ItemIndex = 0;
 
-            Label lblSortBy = new Label(Manager);
+            NeoLabel lblSortBy = new NeoLabel(Manager);
             lblSortBy.Init();
             Manager.Add(lblSortBy);
             lblSortBy.Top = 23;
@@ -738,7 +738,7 @@ namespace WindowsGame1
             //Load kho bai
             btnReset_Click(null, null); // bien source k can su dung, ket qua se la danh sach tat ca cac la bai co trong DB
 
-            OnKeysDown += new WindowsGame1.KeyboardEventHandler(InGameScreen_OnKeysDown);
+            OnKeysDown += new KeyboardEventHandler(InGameScreen_OnKeysDown);
         }
 
         private void cbbDeckName_ItemIndexChanged(object sender, TomShane.Neoforce.Controls.EventArgs e)
@@ -968,11 +968,11 @@ namespace WindowsGame1
             pictureBox.Tag = card;
             pictureBox.CardIndex = currentK;
             pictureBox.Image = LoadImage(card.CardImg);
-            pictureBox.MouseOver += new MouseEventHandler(card_MouseOver);
+            pictureBox.MouseOver += new TomShane.Neoforce.Controls.MouseEventHandler(card_MouseOver);
             pictureBox.SizeMode = SizeMode.Stretched;
-            pictureBox.MousePress += new MouseEventHandler(cardRemove_MousePress);
+            pictureBox.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardRemove_MousePress);
             pictureBox.AllowDragDrop = true;
-            pictureBox.Drop += new MouseEventHandler(cardDeckRemove_Drop);
+            pictureBox.Drop += new TomShane.Neoforce.Controls.MouseEventHandler(cardDeckRemove_Drop);
             if (card.CardType.ToLower() == "climax")
             {
                 pictureBox.RotateFlip = PictureBox.RotateFlipType.Rotate90FlipNone;
@@ -1015,11 +1015,11 @@ namespace WindowsGame1
             pictureBox.Tag = cardz;
             pictureBox.CardIndex = sidePanel.ClientArea.Controls.Count();
             pictureBox.Image = LoadImage(cardz.CardImg);
-            pictureBox.MouseOver += new MouseEventHandler(card_MouseOver);
-            pictureBox.MousePress += new MouseEventHandler(cardRemove_MousePress);
+            pictureBox.MouseOver += new TomShane.Neoforce.Controls.MouseEventHandler(card_MouseOver);
+            pictureBox.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardRemove_MousePress);
             pictureBox.SizeMode = SizeMode.Stretched;
             pictureBox.AllowDragDrop = true;
-            pictureBox.Drop += new MouseEventHandler(cardSideRemove_Drop);
+            pictureBox.Drop += new TomShane.Neoforce.Controls.MouseEventHandler(cardSideRemove_Drop);
             sidePanel.Add(pictureBox);
 
 
@@ -1172,7 +1172,7 @@ namespace WindowsGame1
             {
                 for (int i = 0; i < 12; i++)
                 {
-                    cardSearchImgList[i].MouseOver -= new MouseEventHandler(card_MouseOver);
+                    cardSearchImgList[i].MouseOver -= new TomShane.Neoforce.Controls.MouseEventHandler(card_MouseOver);
 
                     if (i + page * 12 >= searchResult.Count)
                     {
@@ -1194,7 +1194,7 @@ namespace WindowsGame1
 
                         cardSearchImgList[i].Image = temp;
                         cardSearchImgList[i].Tag = searchResult[i + page * 12];
-                        cardSearchImgList[i].MouseOver += new MouseEventHandler(card_MouseOver);
+                        cardSearchImgList[i].MouseOver += new TomShane.Neoforce.Controls.MouseEventHandler(card_MouseOver);
                     }
                 }
 
@@ -1310,14 +1310,14 @@ namespace WindowsGame1
                 else
                     if (sortMode == 2)
                     {
-                        listOrderDeck = listOrderDeck.OrderBy(card => card.CardPower).ToList();
-                        listOrderSide = listOrderSide.OrderBy(card => card.CardPower).ToList();
+                        listOrderDeck = listOrderDeck.OrderBy(card => card.CardCost).ToList();
+                        listOrderSide = listOrderSide.OrderBy(card => card.CardCost).ToList();
                     }
                     else
                         if (sortMode == 3)
                         {
-                            listOrderDeck = listOrderDeck.OrderBy(card => card.CardCost).ToList();
-                            listOrderSide = listOrderSide.OrderBy(card => card.CardCost).ToList();
+                            listOrderDeck = listOrderDeck.OrderBy(card => card.CardPower).ToList();
+                            listOrderSide = listOrderSide.OrderBy(card => card.CardPower).ToList();
                         }
                         else
                             if (sortMode == 4)
@@ -1408,10 +1408,10 @@ namespace WindowsGame1
             {
                 PictureBox pb = (PictureBox)sender;
                 Card card = (Card)pb.Tag;
-                if (pb.Parent == deckPanel)
+                if (pb.Parent == deckPanel.ClientArea)
                     RemoveCardFromDeck(pb);
                 else
-                    if (pb.Parent == sidePanel)
+                    if (pb.Parent == sidePanel.ClientArea)
                         RemoveCardFromSide(pb);
             }
 

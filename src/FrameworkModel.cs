@@ -50,6 +50,7 @@ namespace WindowsGame1
         }
         #endregion
 
+        [NonSerialized]
         DataClasses1DataContext ctx = null;
         private string connectionString = "Data Source=db.example;Initial Catalog=gamedb;User ID=<db-user>;Password=<db-password>";
         public User PlayerInfo;

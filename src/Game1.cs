@@ -2,9 +2,7 @@ using System;
 using System.Net.Sockets;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
@@ -21,14 +19,13 @@ using System.Diagnostics;
 using Keys = Microsoft.Xna.Framework.Input.Keys;
 using ButtonState = Microsoft.Xna.Framework.Input.ButtonState;
 using Label = TomShane.Neoforce.Controls.Label;
-using Application = System.Windows.Forms.Application;
 
 namespace WindowsGame1
 {
     /// <summary>
     /// This is the main type for your game
     /// </summary>
-    public class Game1 : Microsoft.Xna.Framework.Game
+    public partial class Game1 : Microsoft.Xna.Framework.Game
     {
         public const double TimerDelay = 300;
         public const string updaterPrefix = "M1234_";
@@ -414,6 +411,10 @@ namespace WindowsGame1
             scrollbarBackground = Content.Load<Texture2D>("Resources/graphic/ScrollbarBackground");
             scrollbar = Content.Load<Texture2D>("Resources/graphic/Scrollbar");
 
+            Background_Music = Content.Load<Song>("Lewis_Gibson_-_Parra_Quitaigua");
+            MediaPlayer.Play(Background_Music);
+            MediaPlayer.IsRepeating = true;
+
             server = new ServerConnect();
             mInGameScreen = new InGameScreen(graphics, Content, InGameEvent, this, Manager);
             mDeckEditScreen = new DeckEditScreen(graphics, Content, DeckEditScreenEvent, this, Manager);
@@ -428,7 +429,7 @@ namespace WindowsGame1
 
         }
 
-        public void DeckEditScreenEvent(Object obj, JalmevikEventArgs e)
+        public void DeckEditScreenEvent(Object obj, SivEventArgs e)
         {
             if (e.Command_code == (decimal)CommandCode.End_Game)
             {
@@ -437,11 +438,11 @@ namespace WindowsGame1
             }
         }
 
-        public void InGameEvent(Object obj, JalmevikEventArgs e)
+        public void InGameEvent(Object obj, SivEventArgs e)
         {
         }
 
-        public void LobbyScreenEvent(Object obj, JalmevikEventArgs e)
+        public void LobbyScreenEvent(Object obj, SivEventArgs e)
         {
             if (e.Command_code == (decimal)CommandCode.End_Game)
             {
@@ -461,7 +462,7 @@ namespace WindowsGame1
             }
         }
 
-        public void LoginScreenEvent(Object obj, JalmevikEventArgs e)
+        public void LoginScreenEvent(Object obj, SivEventArgs e)
         {
             if (e.Command_code == (decimal)CommandCode.End_Game)
             {
@@ -495,7 +496,6 @@ namespace WindowsGame1
         public void PortForward()
         {
             NatUtility.DeviceFound += DeviceFound;
-            NatUtility.DeviceLost += DeviceLost;
             NatUtility.StartDiscovery();
         }
 
@@ -512,9 +512,9 @@ namespace WindowsGame1
 
                 WebClient webClient = new WebClient(); // Used to download the updates
 
-                webClient.DownloadFile(versionURL, @"" + Application.StartupPath + "\\version.xml"); // Gets and downloads the version file
+                webClient.DownloadFile(versionURL, @"" + AppContext.BaseDirectory + "\\version.xml"); // Gets and downloads the version file
 
-                var xmlreader = new XmlTextReader(Application.StartupPath + "\\version.xml");
+                var xmlreader = new XmlTextReader(AppContext.BaseDirectory + "\\version.xml");
                 xmlreader.XmlResolver = null;
                 var xmldoc = new XmlDocument();
                 xmldoc.Load(xmlreader);
@@ -533,13 +533,13 @@ namespace WindowsGame1
                 string updateLinkInfo = updateLinkInfoNode[0].InnerText;
 
                 // Check to see if the updater itself needs an update
-                FileVersionInfo FVI = FileVersionInfo.GetVersionInfo(Application.StartupPath + "/Update.exe");
+                FileVersionInfo FVI = FileVersionInfo.GetVersionInfo(AppContext.BaseDirectory + "/Update.exe");
                 string updateV = FVI.ProductVersion;
 
                 int updateResult = String.Compare(updateVersionInfo, updateV);
                 if (updateResult == 1)
                 {
-                    webClient.DownloadFile(updateURL, @"" + Application.StartupPath + "\\Update.exe");
+                    webClient.DownloadFile(updateURL, @"" + AppContext.BaseDirectory + "\\Update.exe");
                 }
 
                 int result = String.Compare(versionInfo, it);
@@ -547,7 +547,7 @@ namespace WindowsGame1
                 if (result == 1)
                 {
                     installUpdateRestart(downloadURL, fileInfo,
-                        "\"" + Application.StartupPath + @"\", processToEnd, postProcess, "Updated", updater);
+                        "\"" + AppContext.BaseDirectory + @"\", processToEnd, postProcess, "Updated", updater);
                 }
             }
             catch (Exception e)
@@ -577,32 +577,29 @@ namespace WindowsGame1
         {
             INatDevice device = e.Device;
 
-            device.DeletePortMap(
+            device.DeletePortMapAsync(
                 new Mapping(Protocol.Tcp, 43000, 43000));
 
         }
 
         private static string processToEnd = "WSOnline";
-        private static string postProcess = Application.StartupPath + @"\" + processToEnd + ".exe";
-        public static string updater = Application.StartupPath + "\\Update.exe";
+        private static string postProcess = AppContext.BaseDirectory + @"\" + processToEnd + ".exe";
+        public static string updater = AppContext.BaseDirectory + "\\Update.exe";
 
         private void DeviceFound(object sender, DeviceEventArgs e)
         {
 
             INatDevice device = e.Device;
 
-            Mapping m2 = new Mapping(Protocol.Tcp, 43000, 43000);
-            Mapping m3 = new Mapping(Protocol.Udp, 43000, 43000);
+            Mapping m2 = new Mapping(Protocol.Tcp, 43000, 43000, 0, "WS Battle");
+            Mapping m3 = new Mapping(Protocol.Udp, 43000, 43000, 0, "WS Battle");
 
-            m2.Description = "WS Battle";
-            m3.Description = "WS Battle";
-
-            device.CreatePortMap(m2);
-            device.CreatePortMap(m3);
+            device.CreatePortMapAsync(m2);
+            device.CreatePortMapAsync(m3);
 
         }
 
-        protected override void OnExiting(object sender, EventArgs args)
+        protected override void OnExiting(object sender, System.EventArgs args)
         {
             mCurrentScreen.End(new Command());
             server.closeConnection();

@@ -5,7 +5,6 @@ using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -515,7 +514,7 @@ namespace WindowsGame1
             this.richTextBox1.Height = 230;
             this.richTextBox1.Width = 210;
             this.richTextBox1.Anchor = Anchors.Top | Anchors.Left | Anchors.Right | Anchors.Bottom;
-            this.richTextBox1.Mode = TextBoxMode.Multiline;
+            this.richTextBox1.Mode = TomShane.Neoforce.Controls.TextBoxMode.Multiline;
             this.richTextBox1.TextColor = Microsoft.Xna.Framework.Color.White;
             this.richTextBox1.ReadOnly = true;
             this.richTextBox1.WordWrap = true;
@@ -531,7 +530,7 @@ namespace WindowsGame1
             this.richTextBox2.Height = 240;
             this.richTextBox2.Width = 210;
             this.richTextBox2.Anchor = Anchors.Top | Anchors.Left | Anchors.Right | Anchors.Bottom;
-            this.richTextBox2.Mode = TextBoxMode.Multiline;
+            this.richTextBox2.Mode = TomShane.Neoforce.Controls.TextBoxMode.Multiline;
             this.richTextBox2.TextColor = Microsoft.Xna.Framework.Color.White;
             this.richTextBox2.ReadOnly = true;
             this.richTextBox2.WordWrap = true;
@@ -549,7 +548,7 @@ namespace WindowsGame1
             this.richTextBox3.Height = 145;
             this.richTextBox3.Width = 245;
             this.richTextBox3.Anchor = Anchors.Top | Anchors.Left | Anchors.Right | Anchors.Bottom;
-            this.richTextBox3.Mode = TextBoxMode.Multiline;
+            this.richTextBox3.Mode = TomShane.Neoforce.Controls.TextBoxMode.Multiline;
             this.richTextBox3.TextColor = Microsoft.Xna.Framework.Color.White;
             this.richTextBox3.ReadOnly = true;
             this.richTextBox3.WordWrap = true ;

@@ -11,6 +11,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using NeoLabel = TomShane.Neoforce.Controls.Label;
+using ListBox = TomShane.Neoforce.Controls.ListBox;
+using ListBoxItem = TomShane.Neoforce.Controls.ListBoxItem;
 using System.Collections;
 using System.Xml.Linq;
 using System.Collections.Generic;
@@ -254,6 +256,7 @@ namespace WindowsGame1
             btnHost.Click += new TomShane.Neoforce.Controls.EventHandler(btnHost_Click);
             btnBack.Click += new TomShane.Neoforce.Controls.EventHandler(btnBack_Click);
             btnRefresh.Click += new TomShane.Neoforce.Controls.EventHandler(btnRefresh_Click);
+            btnJoin.Click += (sender, e) => { if (lb.ItemIndex >= 0) lb_ItemDoubleClick(lb.Items[lb.ItemIndex], e); };
 
             lb = new ListBox(Manager);
             lb.Init();
@@ -479,6 +482,7 @@ namespace WindowsGame1
             server.hostRequest(new Command(CommandCode.Go_To_Lobby));
             server = null;
             End_Receiver();
+            if (waitingThread != Thread.CurrentThread) waitingThread.Join(1000);
         }
         public void InitializeReceiver()
         {
@@ -1036,7 +1040,7 @@ namespace WindowsGame1
                 }
                 if (ipAddress.Length < 1)
                 {
-                    ShowLogs("ERROR!!! Password cannot blank!");
+                    ShowLogs("ERROR!!! IP cannot blank!");
                     canCreate = false;
 
                 }

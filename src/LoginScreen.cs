@@ -13,6 +13,7 @@ using TomShane.Neoforce.Controls;
 using System.IO;
 using System.Net.NetworkInformation;
 using Mono.Nat;
+using NeoLabel = TomShane.Neoforce.Controls.Label;
 
 namespace WindowsGame1
 {
@@ -137,7 +138,7 @@ namespace WindowsGame1
 			txtPassword.Top = 80;
 			txtPassword.Width = 250;
 			txtPassword.Height = 30;
-			txtPassword.Mode = TextBoxMode.Password;
+			txtPassword.Mode = TomShane.Neoforce.Controls.TextBoxMode.Password;
 			txtPassword.Color = new Color(150, 150, 200, 200);
 			loginPanel.Add(txtPassword);
 			txtPassword.KeyDown += txtUsername_KeyDown;
@@ -363,6 +364,7 @@ namespace WindowsGame1
 			server.hostRequest(new Command(CommandCode.Go_To_Lobby));
 			server = null;
 			End_Receiver();
+			if (waitingThread != Thread.CurrentThread) waitingThread.Join(1000);
 			GameState1 = GameState.Login;
 		}
 		private bool StoppedTcp = false;
@@ -509,7 +511,7 @@ namespace WindowsGame1
 
 		private void btnRegister_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
 		{
-			System.Diagnostics.Process.Start("https://community.example/register");
+			System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://community.example/register") { UseShellExecute = true });
 		}
 
 		private void btnOffline_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)

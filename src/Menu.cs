@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -45,6 +44,8 @@ namespace WindowsGame1
         SpriteFont spriteMenuFont;
 
         Boolean hasIcons;
+
+        Boolean visible = true;
 
         #endregion
 
@@ -116,8 +117,8 @@ namespace WindowsGame1
         public void Controls()
         {
             // Loop when Down key is pressed
-            if (this.parent.keyPressed.IsKeyDown(Keys.Down) &&
-                !this.parent.keyPressed.WasKeyDown(Keys.Down))
+            if (this.parent.keyboard_state.IsKeyDown(Keys.Down) &&
+                !this.parent.last_keyboard_state.IsKeyDown(Keys.Down))
             {
                 // Increment the selected item
                 this.CurrentItem++;
@@ -128,8 +129,8 @@ namespace WindowsGame1
             }
 
             // Loop when the Up key is pressed
-            if (this.parent.keyPressed.IsKeyDown(Keys.Up) &&
-                !this.parent.keyPressed.WasKeyDown(Keys.Up))
+            if (this.parent.keyboard_state.IsKeyDown(Keys.Up) &&
+                !this.parent.last_keyboard_state.IsKeyDown(Keys.Up))
             {
                 // Decrement the selected item
                 this.CurrentItem--;
@@ -140,19 +141,27 @@ namespace WindowsGame1
             }
 
             // Execute the selected menu item when Enter key is pressed
-            if (this.parent.keyPressed.IsKeyDown(Keys.Enter) &&
-                !this.parent.keyPressed.WasKeyDown(Keys.Enter))
+            if (this.parent.keyboard_state.IsKeyDown(Keys.Enter) &&
+                !this.parent.last_keyboard_state.IsKeyDown(Keys.Enter))
             {
                 // Raise the selected event
                 if (this.OnSelected != null)
                     OnSelected(this, this._CurrentItem);
             }
 
-            this.parent.previousKeyPressed = this.parent.keyPressed;
+            this.parent.last_keyboard_state = this.parent.keyboard_state;
+        }
+
+        public void Hide()
+        {
+            visible = false;
         }
 
         public void Draw(SpriteBatch spriteBatch)
         {
+            if (!visible)
+                return;
+
             //Preset the start position
             Point currentPosition = new Point(200, 200);
 

@@ -3,17 +3,14 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
 using TomShane.Neoforce.Controls;
 
 using TomShane.Neoforce.Controls;
 using System.Net.Sockets;
 using System.Data.SqlClient;
-using System.Media;
 #endregion
 namespace WindowsGame1
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Net.Sockets;
-using System.Windows.Forms;
 
 namespace WindowsGame1
 {
@@ -11,7 +10,7 @@ namespace WindowsGame1
         public NetworkStream serverStreamUDP;
         public UdpClient clientSocketUDP;
         public int mainPort = 43000;
-        public string serverIP = "203.0.113.10";
+        public string serverIP = Environment.GetEnvironmentVariable("WSBATTLE_SERVER") ?? "203.0.113.10";
         public bool connectStatus = true;
         public bool communicateStatus = true;
         public ServerConnect()

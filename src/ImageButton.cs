@@ -1,0 +1,6 @@
+namespace WindowsGame1
+{
+    public class ImageButton
+    {
+    }
+}
