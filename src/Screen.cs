@@ -7,7 +7,7 @@ namespace WindowsGame1
 {
     /// <summary>
     /// Base of the game's screens. Game1 raises the input events on the current screen; the screen
-    /// hands mouse events to the frontmost of its forms under the mouse (unless NoSiv), and holds
+    /// hands each mouse event to the frontmost of its forms under the mouse that handles it (unless NoSiv), and holds
     /// its own Manager, so only the current screen's controls are updated and drawn.
     /// </summary>
     public class Screen
@@ -92,10 +92,10 @@ namespace WindowsGame1
                 return;
             SivForm front = null;
             foreach (SivForm form in Forms())
-                if (form.Rect.Contains(new Point(mouse.X, mouse.Y)) && DrawOrder(form) != float.MaxValue
+                if (handler(form) != null && form.Rect.Contains(new Point(mouse.X, mouse.Y)) && DrawOrder(form) != float.MaxValue
                     && (front == null || DrawOrder(form) <= DrawOrder(front)))
                     front = form;
-            if (front != null && handler(front) != null)
+            if (front != null)
                 handler(front)(front, new FormEventData(typeof(Microsoft.Xna.Framework.Input.MouseState), mouse));
         }
 
