@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using Microsoft.Xna.Framework.Media;
+using TomShane.Neoforce.Controls;
+using WindowsGame1;
+using Xunit;
+using Label = TomShane.Neoforce.Controls.Label;
+
+namespace WSOnline.Tests
+{
+    /// <summary>
+    /// The program's jobs and the rules they rest on, on one running game; the tests run in the order of
+    /// their names, as a user goes from the login screen to the lobby and into a game.
+    /// </summary>
+    [TestCaseOrderer("WSOnline.Tests.ByName", "WSOnline.Tests")]
+    public partial class GameTests : IClassFixture<GameHost>
+    {
+        readonly GameHost host;
+        public GameTests(GameHost host) { this.host = host; }
+
+        static T Get<T>(object o, string name) { return Ui.Get<T>(o, name); }
+
+        /// <summary>Logs in unless logged in, and picks Room 3 (index 2): the menu shows.</summary>
+        void LogIn()
+        {
+            host.Do(g =>
+            {
+                if (g.myUser == null)
+                {
+                    Get<TextBox>(g.mLoginScreen, "txtUsername").Text = host.Alice;
+                    Get<TextBox>(g.mLoginScreen, "txtPassword").Text = "secret";
+                    Ui.Click(Get<Button>(g.mLoginScreen, "btnLogin"));
+                }
+                Get<ComboBox>(g.mLoginScreen, "cbbRoom").ItemIndex = -1;
+                Get<ComboBox>(g.mLoginScreen, "cbbRoom").ItemIndex = 2;
+            });
+            host.Until(g => (int)Get<Label>(g.mLoginScreen, "lbRoomStatus").Tag < 50);
+            host.Do(g => Ui.Click(Ui.Button(Get<Panel>(g.mLoginScreen, "roomSelectPanel"), "OK")));
+            host.Do(g => Assert.True(Get<Panel>(g.mLoginScreen, "menuPanel").Visible));
+        }
+
+        [Fact]
+        public void A1_Start_ShowsLoginScreenInA1290x730WindowTitledWithTheFrameRate()
+        {
+            host.Until(g => MediaPlayer.State == MediaState.Playing && MediaPlayer.Queue.ActiveSong == g.Background_Music);
+            host.Wait(1200);
+            host.Do(g =>
+            {
+                Assert.Equal(1290, g.GraphicsDevice.PresentationParameters.BackBufferWidth);
+                Assert.Equal(730, g.GraphicsDevice.PresentationParameters.BackBufferHeight);
+                Assert.Matches(new Regex("^WS Battle - FPS: [1-9][0-9]*$"), g.Window.Title);
+                Assert.Same(g.mLoginScreen, g.mCurrentScreen);
+                Assert.Same(g.mLoginScreen.Manager, g.Manager);
+                Assert.Matches("^Resources/image/", g.mLoginScreen.BackgroundImage.Name);
+                Assert.NotEqual("Resources/image/back", g.mLoginScreen.BackgroundImage.Name);
+                Assert.True(Get<Panel>(g.mLoginScreen, "loginPanel").Visible);
+                Assert.Equal("Resources/avatar/ws-ava", Get<PictureBox>(g.mLoginScreen, "avatar").Image.Name);
+                Assert.True(Ui.Find<Button>(g.Manager, "OFFLINE").Visible);
+            });
+        }
+
+        [Fact]
+        public void A2_Command_SentByServerConnect_ReadBackByServerConnect_KeepsEveryField()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var near = new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port))
+            using (TcpClient far = listener.AcceptTcpClient())
+            {
+                listener.Stop();
+                ServerConnect sender = new ServerConnect(), receiver = new ServerConnect();
+                sender.serverStream = near.GetStream();
+                receiver.serverStream = far.GetStream();
+                var sent = new Command(CommandCode.Synchronize_Deck, host.Cards) { Data2 = new Host { HostName = host.Bob }, String_Value = "s", Int_Value = 7 };
+                sender.hostRequest(sent);
+                Command got = receiver.getHostResponse();
+                Assert.Equal(CommandCode.Synchronize_Deck, got.Command_Code);
+                Assert.Equal(host.Cards.Select(c => c.CardNo), ((List<Card>)got.Data1).Select(c => c.CardNo));
+                Assert.Equal(host.Bob, ((Host)got.Data2).HostName);
+                Assert.Equal("s", got.String_Value);
+                Assert.Equal(7, got.Int_Value);
+                sender.closeConnection();
+                receiver.closeConnection();
+            }
+        }
+    }
+}
