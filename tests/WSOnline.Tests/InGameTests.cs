@@ -146,7 +146,7 @@ namespace WSOnline.Tests
                 && character.ContextMenu.Items.Any(i => i.Text == "Rest"));
             host.Do(g =>
             {
-                Assert.NotEqual(0, Get<SpinBox>(g.mInGameScreen, "powerDisplay1").Value);
+                Assert.Equal(character.Card.CardPower, Get<SpinBox>(g.mInGameScreen, "powerDisplay1").Value);
                 CardMenu(g, character, "Rest");
                 Assert.Equal(CardForm.RotateFlipType.Rotate270FlipNone, character.RotateFlip);
                 Assert.True(Lies(character, Place(g, "myChar1").Rect.X, Place(g, "myChar1").Rect.Y + 13));

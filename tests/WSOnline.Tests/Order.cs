@@ -3,8 +3,6 @@ using System.Linq;
 using Xunit.Abstractions;
 using Xunit.Sdk;
 
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-
 namespace WSOnline.Tests
 {
     /// <summary>Runs a class's tests in the order of their names: the game goes through the screens as a user does.</summary>

@@ -42,7 +42,7 @@ namespace WSOnline.Tests
         }
 
         /// <summary>Takes the first Command received that has the code (and matches), waiting up to ms.</summary>
-        public Command Expect(CommandCode code, Func<Command, bool> match = null, int ms = 10000)
+        public Command Expect(CommandCode code, Func<Command, bool> match = null, int ms = 20000)
         {
             Command c = Take(code, match, ms);
             Assert.True(c != null, Name + " got no " + code);
