@@ -10,7 +10,7 @@ namespace WindowsGame1
         public NetworkStream serverStreamUDP;
         public UdpClient clientSocketUDP;
         public int mainPort = 43000;
-        public string serverIP = Environment.GetEnvironmentVariable("WSBATTLE_SERVER") ?? "203.0.113.10";
+        public string serverIP = Environment.GetEnvironmentVariable("SERVER_IP") ?? "203.0.113.10";
         public bool connectStatus = true;
         public bool communicateStatus = true;
         public ServerConnect()

@@ -1,5 +1,5 @@
 // Stand-in replacement of LINQ to SQL's System.Data.Linq written for this project, handing on to Microsoft.Data.Sqlite.
-// One SQLite file stands in for the database server: its path is the setting WSBATTLE_DB (default WSBattle.db in the
+// One SQLite file stands in for the database server: its path is the setting DB_FILE (default wsonline.db in the
 // working directory); the connection string given to the constructor is ignored.
 using System;
 using System.Collections.Generic;
@@ -17,8 +17,8 @@ namespace System.Data.Linq
 
         internal static SqliteConnection Open()
         {
-            string path = Environment.GetEnvironmentVariable("WSBATTLE_DB");
-            var builder = new SqliteConnectionStringBuilder { DataSource = string.IsNullOrEmpty(path) ? "WSBattle.db" : path, Mode = SqliteOpenMode.ReadWrite };
+            string path = Environment.GetEnvironmentVariable("DB_FILE");
+            var builder = new SqliteConnectionStringBuilder { DataSource = string.IsNullOrEmpty(path) ? "wsonline.db" : path, Mode = SqliteOpenMode.ReadWrite };
             var cnn = new SqliteConnection(builder.ToString());
             cnn.Open();
             return cnn;

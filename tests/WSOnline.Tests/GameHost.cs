@@ -43,8 +43,8 @@ namespace WSOnline.Tests
             File.Delete(Db);
             Sql(File.ReadAllText("Database/schema.sql"));
             Sql("INSERT INTO Users (Username, Password, Role, Avatar) VALUES ($a, 'secret', 0, 'ava1'), ($b, 'secret', 0, 'ava2')", Alice, Bob);
-            Environment.SetEnvironmentVariable("WSBATTLE_DB", Db);
-            Environment.SetEnvironmentVariable("WSBATTLE_SERVER", "127.0.0.1");
+            Environment.SetEnvironmentVariable("DB_FILE", Db);
+            Environment.SetEnvironmentVariable("SERVER_IP", "127.0.0.1");
             Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:43080");
 
             if (!Listening())
