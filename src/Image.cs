@@ -47,7 +47,7 @@ namespace WindowsGame1
 
         public override void Draw(SpriteBatch spriteBatch, GameTime gameTime)
         {
-            if (!Visible || Texture == null)
+            if (!Visible)
                 return;
             // Turned about the top-left corner, so the anchor moves to keep the image on Rect.
             RectangleF rec = new RectangleF(Rect.X, Rect.Y, Rect.Width, Rect.Height);

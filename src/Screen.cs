@@ -12,7 +12,6 @@ namespace WindowsGame1
     /// </summary>
     public class Screen
     {
-        public string Name;
         public Game1 main_game;
         public ServerConnect server;
         public Manager Manager;
@@ -43,7 +42,6 @@ namespace WindowsGame1
 
         public Screen(string name, SivEventHandler screenEvent, Game1 parent, Manager manager)
         {
-            Name = name;
             ScreenEvent = screenEvent;
             main_game = parent;
             Manager = new Manager(parent, parent.graphics, "Default");
@@ -124,9 +122,8 @@ namespace WindowsGame1
         public virtual void Draw(GraphicsDeviceManager graphics, SpriteBatch spriteBatch, GameTime gameTime)
         {
             spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend);
-            if (BackgroundImage != null)
-                spriteBatch.Draw(BackgroundImage, new Rectangle(0, 0, graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight),
-                    null, Color.White, 0, Vector2.Zero, SpriteEffects.None, 1);
+            spriteBatch.Draw(BackgroundImage, new Rectangle(0, 0, graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight),
+                null, Color.White, 0, Vector2.Zero, SpriteEffects.None, 1);
             foreach (SivForm form in Forms())
                 form.Draw(spriteBatch, gameTime);
             spriteBatch.End();

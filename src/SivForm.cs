@@ -10,10 +10,9 @@ namespace WindowsGame1
     /// </summary>
     public class SivForm
     {
-        public string Name;
         public Screen Parent;
         private RectangleF rect;
-        public RectangleF Rect { get { return rect; } set { rect = value; } }
+        public RectangleF Rect { get { return rect; } }
 
         public FormEventHandler OnClick;
         public FormEventHandler OnDoubleClick;
@@ -28,7 +27,6 @@ namespace WindowsGame1
 
         public SivForm(string name, Screen parent, Type type, RectangleF rec)
         {
-            Name = name;
             Parent = parent;
             rect = rec;
             parent.AddForm(this);

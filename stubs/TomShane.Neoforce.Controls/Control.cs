@@ -139,8 +139,6 @@ namespace TomShane.Neoforce.Controls
 
         internal virtual void DrawControl(Rectangle r) { }
 
-        internal bool ColorSet { get { return color.HasValue; } }
-
         /// <summary>The colour with the control's Alpha, and dimmed when it or a parent is disabled.</summary>
         internal Color Fade(Color c)
         {

@@ -226,7 +226,7 @@ namespace TomShane.Neoforce.Controls
     public class SpinBox : TextBox
     {
         float value;
-        public float Minimum { get; set; }
+        const float Minimum = 0;
         public float Maximum { get; set; }
         public float Step { get; set; }
         public int Rounding { get; set; }
@@ -289,7 +289,6 @@ namespace TomShane.Neoforce.Controls
         public string Text { get; set; }
         public object Tag { get; set; }
         public ListBoxItem(string text, object tag) { Text = text; Tag = tag; }
-        public override string ToString() { return Text; }
     }
 
     /// <summary>Click selects an item; double-clicking one raises ItemDoubleClick with that ListBoxItem as sender.</summary>
@@ -389,7 +388,7 @@ namespace TomShane.Neoforce.Controls
 
     public class PictureBox : ImageBox
     {
-        public enum RotateFlipType { RotateFlipNone, Rotate90FlipNone, Rotate180FlipNone, Rotate270FlipNone }
+        public enum RotateFlipType { RotateFlipNone, Rotate90FlipNone }
 
         public RotateFlipType RotateFlip { get; set; }
         public int CardIndex { get; set; }
