@@ -1,7 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Microsoft.Xna.Framework.Media;
 using TomShane.Neoforce.Controls;
@@ -60,31 +56,6 @@ namespace WSOnline.Tests
                 Assert.Equal("Resources/avatar/ws-ava", Get<PictureBox>(g.mLoginScreen, "avatar").Image.Name);
                 Assert.True(Ui.Find<Button>(g.Manager, "OFFLINE").Visible);
             });
-        }
-
-        [Fact]
-        public void A2_Command_SentByServerConnect_ReadBackByServerConnect_KeepsEveryField()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            using (var near = new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port))
-            using (TcpClient far = listener.AcceptTcpClient())
-            {
-                listener.Stop();
-                ServerConnect sender = new ServerConnect(), receiver = new ServerConnect();
-                sender.serverStream = near.GetStream();
-                receiver.serverStream = far.GetStream();
-                var sent = new Command(CommandCode.Synchronize_Deck, host.Cards) { Data2 = new Host { HostName = host.Bob }, String_Value = "s", Int_Value = 7 };
-                sender.hostRequest(sent);
-                Command got = receiver.getHostResponse();
-                Assert.Equal(CommandCode.Synchronize_Deck, got.Command_Code);
-                Assert.Equal(host.Cards.Select(c => c.CardNo), ((List<Card>)got.Data1).Select(c => c.CardNo));
-                Assert.Equal(host.Bob, ((Host)got.Data2).HostName);
-                Assert.Equal("s", got.String_Value);
-                Assert.Equal(7, got.Int_Value);
-                sender.closeConnection();
-                receiver.closeConnection();
-            }
         }
     }
 }

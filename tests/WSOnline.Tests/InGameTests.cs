@@ -177,7 +177,12 @@ namespace WSOnline.Tests
                 Assert.Equal(volume - 0.2f, MediaPlayer.Volume, 3);
                 g.mInGameScreen.OnKeysDown(new[] { Keys.Add });
                 Assert.Equal(volume - 0.1f, MediaPlayer.Volume, 3);
+                int songsStarted = 0;
+                System.EventHandler<System.EventArgs> started = (sender, e) => songsStarted++;
+                MediaPlayer.ActiveSongChanged += started;
                 g.mInGameScreen.OnKeysDown(new[] { Keys.P });
+                MediaPlayer.ActiveSongChanged -= started;
+                Assert.Equal(1, songsStarted);
 
                 TextBox chat = Get<TextBox>(g.mInGameScreen, "chatEnter");
                 chat.Text = "hello";

@@ -23,6 +23,11 @@ namespace WSOnline.Tests
             return host.Do(g => g.mLobbyScreen);
         }
 
+        static IEnumerable<object> Players(LobbyScreen l)
+        {
+            return Get<ListBox>(l, "userListbox").Items.ToArray().Select(i => i.Tag);
+        }
+
         static ListBoxItem Room(LobbyScreen l, string hostName)
         {
             return Get<ListBox>(l, "lb").Items.ToArray().FirstOrDefault(i => ((Host)i.Tag).HostName == hostName);
@@ -126,12 +131,13 @@ namespace WSOnline.Tests
         }
 
         [Fact]
-        public void E3_Lobby_ShowsPlayerAndRoom_HostAutoAcceptsAJoin_BothEnterTheGameWithTheChosenDeck()
+        public void E3_Lobby_ShowsPlayerAndRoom_RefreshListsANewcomer_HostAutoAcceptsAJoin_BothEnterTheGameWithTheChosenDeck()
         {
-            using (var bob = new Peer(host.Bob, 2))
+            LobbyScreen l = Lobby();
+            host.Until(g => Players(l).Contains(host.Alice));
+            using (var carol = new Peer(GameHost.Tag + "carol", 2))
             {
-                bob.RoomPlayers();
-                LobbyScreen l = Lobby();
+                carol.RoomPlayers();
                 host.Do(g =>
                 {
                     Assert.Equal(host.Alice, Get<Label>(l, "txtPlayerName").Text);
@@ -139,7 +145,7 @@ namespace WSOnline.Tests
                     Assert.Equal("127.0.0.1", Get<TextBox>(l, "txtYourIP").Text);
                     Ui.Click(Get<Button>(l, "btnRefresh"));
                 });
-                host.Until(g => Get<ListBox>(l, "userListbox").Items.Select(i => i.Tag).Intersect(new[] { host.Alice, host.Bob }).Count() == 2);
+                host.Until(g => Players(l).Contains(carol.Name));
                 host.Do(g =>
                 {
                     ComboBox decks = Get<ComboBox>(l, "cbbDeckName");
@@ -150,19 +156,19 @@ namespace WSOnline.Tests
                     Get<TextBox>(l, "txtPassword").Text = "";
                     Ui.Click(Get<Button>(l, "btnHost"));
                 });
-                bob.Expect(CommandCode.Hosting, c => ((Host)c.Data1).HostName == host.Alice);
-                bob.Send(new Command(CommandCode.Join_Game, host.Alice));
-                Assert.Equal(host.Alice, bob.Expect(CommandCode.Start_Game).String_Value);
+                carol.Expect(CommandCode.Hosting, c => ((Host)c.Data1).HostName == host.Alice);
+                carol.Send(new Command(CommandCode.Join_Game, host.Alice));
+                Assert.Equal(host.Alice, carol.Expect(CommandCode.Start_Game).String_Value);
                 host.Until(g => g.mCurrentScreen == g.mInGameScreen);
 
-                bob.Send(new Command(CommandCode.Synchronize_Deck, host.Cards));
-                bob.Expect(CommandCode.Synchronize_Deck);
+                carol.Send(new Command(CommandCode.Synchronize_Deck, host.Cards));
+                carol.Expect(CommandCode.Synchronize_Deck);
                 host.Until(g => Get<TextBox>(g.mInGameScreen, "txtLog").Text.Contains("Game Started!")
                     && Zone(g, "cardDeckImage").Count == 30 && Zone(g, "cardDeckImageOpp").Count == 16, 30000);
                 host.Do(g =>
                 {
                     Assert.Same(g.mInGameScreen.Manager, g.Manager);
-                    Assert.Equal(host.Bob, g.mInGameScreen.oppName);
+                    Assert.Equal(carol.Name, g.mInGameScreen.oppName);
                     Assert.Equal(host.Deck.Select(c => c.CardNo).OrderBy(n => n), g.mInGameScreen.deckList.Select(c => c.CardNo).OrderBy(n => n));
                     Assert.Equal(g.mInGameScreen.deckList.Select(c => c.CardNo), Zone(g, "cardDeckImage").Select(f => f.Card.CardNo));
                     Assert.All(Zone(g, "cardDeckImage"), f => Assert.False(f.FaceUp));
