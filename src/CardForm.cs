@@ -113,7 +113,7 @@ namespace WindowsGame1
                 if (Mouse_State.Y + 22 * ContextMenu.Items.Count + 2 > ContextMenu.Manager.TargetHeight)
                 {
                     x = Mouse_State.X - 1;
-                    y = Mouse_State.Y + 1;
+                    y = Mouse_State.Y - 22 * ContextMenu.Items.Count - 2;
                 }
                 else
                 {
@@ -194,10 +194,11 @@ namespace WindowsGame1
                         {
                             float Rotation2 = MathHelper.Pi / 2;
                             My_Extension.Draw(spriteBatch, texture, new RectangleF(
-                                main_rec.X + main_rec.Width, main_rec.Y, main_rec.Height, main_rec.Width), Source_Rectangle,
+                                Rect.X + Rect.Width, Rect.Y, Rect.Height, Rect.Width), Source_Rectangle,
                                 color, Rotation2, Origin, Scale, effects, DrawOrder);
                         } else {
-                            main_rec.X -= main_rec.Height;
+                            main_rec.X = Rect.X;
+                            main_rec.Y = Rect.Y;
                             main_rec.Width = Rect.Height;
                             main_rec.Height = Rect.Width;
                             My_Extension.Draw(spriteBatch, texture, main_rec, Source_Rectangle,

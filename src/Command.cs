@@ -41,10 +41,10 @@ namespace WindowsGame1
             Data1 = data1;
             Data2 = data2;
         }
-        // Reads one serialized Command from the start of the buffer; the bytes after it are unused.
-        public Command(byte[] buffer)
+        // Reads one serialized Command from the stream, leaving the bytes after it for the next.
+        public Command(Stream stream)
         {
-            Command command = (Command)new BinaryFormatter().Deserialize(new MemoryStream(buffer));
+            Command command = (Command)new BinaryFormatter().Deserialize(stream);
             Command_Code = command.Command_Code;
             Data1 = command.Data1;
             Data2 = command.Data2;

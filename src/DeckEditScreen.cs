@@ -780,7 +780,7 @@ namespace WindowsGame1
                 string pathDatabaseDir = "Database/";
                 string pathCardData = Path.Combine(pathDatabaseDir, "CardData.xml");
                 var deserializer = new XmlSerializer(typeof(List<Card>));
-                var reader = new StreamReader(@pathCardData);
+                using (var reader = new StreamReader(@pathCardData))
                 listCard = (List<Card>)deserializer.Deserialize(reader);
             }
             catch (Exception)
@@ -827,6 +827,7 @@ namespace WindowsGame1
                 using (System.IO.Stream stream = System.IO.File.Open(path, System.IO.FileMode.Open))
                 {
                     var binaryFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                    binaryFormatter.Binder = new DeckBinder();
                     deckList = (List<Card>)binaryFormatter.Deserialize(stream);
                     deckSideList = (List<Card>)binaryFormatter.Deserialize(stream);
                 }
@@ -908,6 +909,7 @@ namespace WindowsGame1
                     s.Seek(0, SeekOrigin.Begin);
                     tex = Texture2D.FromStream(main_game.GraphicsDevice, s);
                 }
+                img.Dispose();
             }
             return tex;
         }
@@ -954,7 +956,7 @@ namespace WindowsGame1
                 currentI = 0;
             }
 
-            if (deckPanel.ClientArea.Controls.Count() >= 50)
+            if (card == null || deckPanel.ClientArea.Controls.Count() >= 50)
                 return;
 
             //add 
@@ -1004,7 +1006,7 @@ namespace WindowsGame1
 
         private void AddCardToSide(Card cardz)
         {
-            if (sidePanel.ClientArea.Controls.Count() >= 10)
+            if (cardz == null || sidePanel.ClientArea.Controls.Count() >= 10)
                 return;
             PictureBox pictureBox = new PictureBox(Manager);
             pictureBox.Init();
@@ -1448,7 +1450,7 @@ namespace WindowsGame1
                 RemoveCardFromDeck(pb);
             }
             else
-                if (sidePanel.AbsoluteRect.Contains(mousePoint))
+                if (sidePanel.AbsoluteRect.Contains(mousePoint) && sidePanel.ClientArea.Controls.Count() < 10)
                 {
                     RemoveCardFromDeck(pb);
                     AddCardToSide(card);
@@ -1566,8 +1568,7 @@ namespace WindowsGame1
             else cost = -1;
             if (txtSoul.Text.Trim() != "") soul = Convert.ToInt32(txtSoul.Text);
             else soul = -1;
-            if (txtPower.Text.Trim() != "") power = Convert.ToInt32(txtPower.Text);
-            else power = -1;
+            if (!int.TryParse(txtPower.Text, out power)) power = -1;
 
             if (txtType.Text.Trim() != "") type = txtType.Text;
             else type = null;

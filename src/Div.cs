@@ -21,7 +21,7 @@ namespace WindowsGame1
             Parent = parent;
         }
         public Div(string name, RectangleF rec, Color color, Screen parent)
-            : base(name, parent, typeof(Image), rec)
+            : base(name, parent, typeof(Div), rec)
         {
             Texture = Game1.whiteTexture;
             Color = color;

@@ -52,7 +52,7 @@ namespace WindowsGame1
 
         [NonSerialized]
         DataClasses1DataContext ctx = null;
-        private string connectionString = "Data Source=db.example;Initial Catalog=gamedb;User ID=<db-user>;Password=<db-password>";
+        private string connectionString = Environment.GetEnvironmentVariable("DB_CONNECTION");
         public User PlayerInfo;
 
         public List<Card> DeckList = new List<Card>();
@@ -77,7 +77,7 @@ namespace WindowsGame1
         }
         public Player(string info)
         {
-            this.connectionString = "Data Source=db.example;Initial Catalog=gamedb;User ID=<db-user>;Password=<db-password>";
+            this.connectionString = Environment.GetEnvironmentVariable("DB_CONNECTION");
             this.DeckList = new List<Card>();
             this.HandList = new List<Card>();
             this.WaitingRoom = new List<Card>();

@@ -389,7 +389,7 @@ namespace WindowsGame1
 
             //This is the main font
             font = Content.Load<SpriteFont>("Resources/font/Arial_12_Bold");
-            arial12Bold = Content.Load<SpriteFont>("Resources/font/Arial_13_Bold");
+            arial12Bold = Content.Load<SpriteFont>("Resources/font/Arial_12_Bold");
             arial13Bold = Content.Load<SpriteFont>("Resources/font/Arial_13_Bold");
             arial14Bold = Content.Load<SpriteFont>("Resources/font/Arial_14_Bold");
             arial14Regular = Content.Load<SpriteFont>("Resources/font/Arial_14_Regular");
@@ -518,6 +518,7 @@ namespace WindowsGame1
                 xmlreader.XmlResolver = null;
                 var xmldoc = new XmlDocument();
                 xmldoc.Load(xmlreader);
+                xmlreader.Close();
                 var versionInfoNode = xmldoc.GetElementsByTagName("version");
                 var fileInfoNode = xmldoc.GetElementsByTagName("file");
                 var linkInfoNode = xmldoc.GetElementsByTagName("link");
@@ -536,13 +537,13 @@ namespace WindowsGame1
                 FileVersionInfo FVI = FileVersionInfo.GetVersionInfo(AppContext.BaseDirectory + "/Update.exe");
                 string updateV = FVI.ProductVersion;
 
-                int updateResult = String.Compare(updateVersionInfo, updateV);
+                int updateResult = new Version(updateVersionInfo).CompareTo(new Version(updateV));
                 if (updateResult == 1)
                 {
                     webClient.DownloadFile(updateURL, @"" + AppContext.BaseDirectory + "\\Update.exe");
                 }
 
-                int result = String.Compare(versionInfo, it);
+                int result = new Version(versionInfo).CompareTo(new Version(it));
 
                 if (result == 1)
                 {

@@ -43,7 +43,7 @@ namespace WindowsGame1
         Player oppPlayer;
 
         // Connect to Database server
-        string connectionString = @"Data Source=db.example;Initial Catalog=wsonline;User ID=<db-user>;Password=<db-password>";
+        string connectionString = Environment.GetEnvironmentVariable("DB_CONNECTION");
         // Reference to LINQ to SQL Datacontext
         DataClasses1DataContext ctx;
 
@@ -645,7 +645,7 @@ namespace WindowsGame1
             // Read file from path to create object
             string data = ((string)command.Data2);
             string data1 = "Deck/";
-            string path = System.IO.Path.Combine(data1, data);
+            string path = System.IO.Path.Combine(data1, System.IO.Path.GetFileName(data));
             LoadDeckData(path);
             deckList.Shuffle();
 
@@ -655,12 +655,12 @@ namespace WindowsGame1
         }
         public override void End(Command command)
         {
+            //End Receiver
+            End_Receiver();
+
             // Send end command to server
             server.hostRequest(new Command());
             server = null;
-
-            //End Receiver
-            End_Receiver();
 
             //Set Null
             listCard = null;
@@ -800,7 +800,7 @@ namespace WindowsGame1
                 string path = System.IO.Path.Combine(data1, "CardData.xml");
 
                 XmlSerializer serializer = new XmlSerializer(typeof(List<Card>));
-                StreamReader reader = new StreamReader(path);
+                using (StreamReader reader = new StreamReader(path))
                 listCard = (List<Card>)(serializer.Deserialize(reader));
             }
             catch (Exception e)
@@ -819,6 +819,7 @@ namespace WindowsGame1
                 using (Stream stream = File.Open(path, FileMode.Open))
                 {
                     var bformatter = new BinaryFormatter();
+                    bformatter.Binder = new DeckBinder();
                     this.deckList = (List<Card>)bformatter.Deserialize(stream);
                     choreoList = (List<Card>)bformatter.Deserialize(stream);
 
@@ -832,10 +833,12 @@ namespace WindowsGame1
 
         private void LoadDeck()
         {
+            lock (this)
             foreach (CardForm cf in cardDeckImage)
             {
                 cf.Delete();
             }
+            lock (this)
             cardDeckImage.Clear();
 
             int i = 0;
@@ -845,6 +848,7 @@ namespace WindowsGame1
                 //Layer
                 cf.DrawOrder = (cf.DrawOrder - 0.0001f*i);
                 cf.FaceUp = false;
+                lock (this)
                 cardDeckImage.Add(cf);
                 i++;
 
@@ -857,10 +861,12 @@ namespace WindowsGame1
         /// </summary>
         private void LoadDeckOpp()
         {
+            lock (this)
             foreach (CardForm cf in cardDeckImageOpp)
             {
                 cf.Delete();
             }
+            lock (this)
             cardDeckImageOpp.Clear();
 
             int i = 0;
@@ -870,6 +876,7 @@ namespace WindowsGame1
                 //Layer
                 cf.DrawOrder = (cf.DrawOrder - 0.0001f*i);
                 cf.FaceUp = false;
+                lock (this)
                 cardDeckImageOpp.Add(cf);
                 i++;
 
@@ -918,6 +925,7 @@ namespace WindowsGame1
                     stream.Seek(0, SeekOrigin.Begin);
                     tempTex2D = Texture2D.FromStream(this.main_game.GraphicsDevice, stream);
                 }  
+                image.Dispose();
             }
             return tempTex2D;
         }
@@ -1436,6 +1444,7 @@ namespace WindowsGame1
                     {
 
                         cf.FaceUp = false;
+                        lock (this)
                         To_Stock(cf);
 
                         Timer timer = (Timer)state;
@@ -2109,6 +2118,7 @@ namespace WindowsGame1
                 //Only displayed for a short time
                 TimerCallback callback2 = delegate(Object state)
                 {
+                    lock (this)
                     To_WaitingRoom(cf);
                     Timer timer = (Timer)state;
                     timer.Dispose();
@@ -2408,7 +2418,6 @@ namespace WindowsGame1
                     Console.WriteLine(MediaPlayer.Volume);
                     MediaPlayer.Volume = MediaPlayer.Volume - 0.1f;
                 }
-                break;
             }
         }
         #endregion

@@ -26,7 +26,7 @@ namespace WindowsGame1
     public class LobbyScreen : Screen
     {
         private int currentRoom;
-        private String connectionString = "Data Source=db-server.example;Initial Catalog=lobbydb;User ID=<DB_USER>;Password=<DB_PASSWORD>";
+        private String connectionString = Environment.GetEnvironmentVariable("DB_CONNECTION");
         private SqlConnection cnn;
         private DataClasses1DataContext ctx;
         private List<string> userList = new List<string>();
@@ -479,10 +479,10 @@ namespace WindowsGame1
 
         public override void End(Command command)
         {
-            server.hostRequest(new Command(CommandCode.Go_To_Lobby));
-            server = null;
             End_Receiver();
+            server.hostRequest(new Command(CommandCode.Go_To_Lobby));
             if (waitingThread != Thread.CurrentThread) waitingThread.Join(1000);
+            server = null;
         }
         public void InitializeReceiver()
         {
@@ -516,6 +516,7 @@ namespace WindowsGame1
                                 Host theHost = (Host)command.Data1;
                                 server.hostRequest(new Command(CommandCode.Received_Host, theHost.HostName));
 
+                                lock (hostList)
                                 if (btnHost.Text == "Host")
                                 {
                                     bool roomExist = false;
@@ -541,11 +542,13 @@ namespace WindowsGame1
                             {
                                 string hostID = command.String_Value;
 
+                                lock (hostList)
                                 for(int i=hostList.Count-1;i>=0;i--){
                                     if(hostList[i].RoomID == hostID){
                                         hostList.RemoveAt(i);
                                     }
                                 }
+                                lock (hostList)
                                 for (int i = lb.Items.Count - 1; i >= 0; i--)
                                 {
                                     Host delHost = (Host)lb.Items[i].Tag;
@@ -686,6 +689,7 @@ namespace WindowsGame1
                             else if (command.Command_Code == CommandCode.Get_Host_List)
                             {
                                 Hashtable hostTable = (Hashtable)command.Data1;
+                                lock (hostList)
                                 foreach (DictionaryEntry de in hostTable)
                                 {
                                     string key = (string)de.Key;
@@ -830,6 +834,7 @@ namespace WindowsGame1
         }
         private void checkStatusHost(){
 
+            lock (hostList)
             for (int i = lb.Items.Count - 1; i >= 0; i--)
             {
                 Host rm = (Host)lb.Items[i].Tag;
@@ -873,6 +878,7 @@ namespace WindowsGame1
                 using (Stream stream = File.Open(path, FileMode.Open))
                 {
                     var aDeck = new BinaryFormatter();
+                    aDeck.Binder = new DeckBinder();
                     deckList = (List<Card>)aDeck.Deserialize(stream);
                     deckSideList = (List<Card>)aDeck.Deserialize(stream);
                 }
@@ -939,6 +945,8 @@ namespace WindowsGame1
             WebResponse response = request.GetResponse();
             StreamReader stream = new StreamReader(response.GetResponseStream());
             string result = stream.ReadToEnd();
+            stream.Close();
+            response.Close();
             return result.Replace("<html><head><title>Current IP Check</title></head><body>Current IP Address: ", String.Empty).Replace("</body></html>",String.Empty);
         }
         private void getHostList(){

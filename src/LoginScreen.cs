@@ -21,7 +21,7 @@ namespace WindowsGame1
 	{
 		private SqlConnection cnn;
 		private DataClasses1DataContext ctx;
-		private string connectionString = "Data Source=db.example;Initial Catalog=gamedb;User ID=<db-user>;Password=<db-password>";
+		private string connectionString = Environment.GetEnvironmentVariable("DB_CONNECTION");
 
 		private TextBox txtUsername;
 		private TextBox txtPassword;
@@ -361,10 +361,10 @@ namespace WindowsGame1
 
 		public override void End(Command command)
 		{
-			server.hostRequest(new Command(CommandCode.Go_To_Lobby));
-			server = null;
 			End_Receiver();
+			server.hostRequest(new Command(CommandCode.Go_To_Lobby));
 			if (waitingThread != Thread.CurrentThread) waitingThread.Join(1000);
+			server = null;
 			GameState1 = GameState.Login;
 		}
 		private bool StoppedTcp = false;
@@ -536,6 +536,8 @@ namespace WindowsGame1
 
 		private void btnOk_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
 		{
+			if (cbbRoom.ItemIndex < 0)
+				return;
 			if ((int)lbRoomStatus.Tag >= 50)
 			{
 				Dialog dialog = new Dialog(Manager);
@@ -728,6 +730,8 @@ namespace WindowsGame1
 			WebResponse resp = req.GetResponse();
 			StreamReader sr = new StreamReader(resp.GetResponseStream());
 			string response = sr.ReadToEnd();
+			sr.Close();
+			resp.Close();
 			string ip = response.Replace("<html><head><title>Current IP Check</title></head><body>Current IP Address: ", "").Replace("</body></html>", "");
 			ip = ip.Replace(System.Environment.NewLine, "");
 			return ip;

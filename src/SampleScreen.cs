@@ -24,7 +24,7 @@ namespace WindowsGame1
         private int cardFullHeight = 91;
         private int mainPort = 8000;
         private string username = "";
-        private string connectionString = "Data Source=localhost;Initial Catalog=wsonline;User ID=sa;Password=<password>";
+        private string connectionString = System.Environment.GetEnvironmentVariable("DB_CONNECTION");
         public SampleScreen(GraphicsDeviceManager graphics, ContentManager Content, SivEventHandler theScreenEvent, Game1 parent, Manager manager)
             : base("LoginScreen", theScreenEvent, parent, manager)
         {

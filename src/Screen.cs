@@ -93,8 +93,10 @@ namespace WindowsGame1
                 if (handler(form) != null && form.Rect.Contains(new Point(mouse.X, mouse.Y)) && DrawOrder(form) != float.MaxValue
                     && (front == null || DrawOrder(form) <= DrawOrder(front)))
                     front = form;
+            // The screen's worker threads (receiver, timers) change its card lists under the same lock.
             if (front != null)
-                handler(front)(front, new FormEventData(typeof(Microsoft.Xna.Framework.Input.MouseState), mouse));
+                lock (this)
+                    handler(front)(front, new FormEventData(typeof(Microsoft.Xna.Framework.Input.MouseState), mouse));
         }
 
         public virtual void Start(Command command)
@@ -107,12 +109,15 @@ namespace WindowsGame1
 
         public virtual void Update(GameTime gameTime)
         {
-            foreach (SivForm form in Forms())
+            lock (this)
             {
-                form.Update(gameTime);
-                form.UpdateMove(gameTime);
+                foreach (SivForm form in Forms())
+                {
+                    form.Update(gameTime);
+                    form.UpdateMove(gameTime);
+                }
+                Manager.Update(gameTime);
             }
-            Manager.Update(gameTime);
         }
 
         /// <summary>

@@ -33,6 +33,8 @@ namespace WindowsGame1
         public void closeConnection()
         {
             clientSocket.Close();
+            if (clientSocketUDP != null)
+                clientSocketUDP.Close();
         }
         public void hostRequest(Command cm)
         {
@@ -46,22 +48,24 @@ namespace WindowsGame1
         }
         public void hostRequestUDP(Command cm)
         {
-            byte[] buff = cm.Serialize();
-            clientSocketUDP.Send(buff, buff.Length, serverIP, mainPort);
+            if (connectStatus != false)
+            {
+                byte[] buff = cm.Serialize();
+                clientSocketUDP.Send(buff, buff.Length, serverIP, mainPort);
+            }
         }
         public Command getHostResponse()
         {
             if (this != null && connectStatus != false)
             {
-                byte[] cmd = new byte[1048576];
-                int received = serverStream.Read(cmd, 0, cmd.Length);
-                if (received != 0)
-                {
-                    Command command = new Command(cmd);
-                    communicateStatus = true;
-                    Console.WriteLine("Listen");
-                    return command;
-                }
+                // Reads one whole Command, however TCP splits or joins them; a screen's receiver that
+                // is still reading when the next one starts takes its turn.
+                Command command;
+                lock (this)
+                    command = new Command(serverStream);
+                communicateStatus = true;
+                Console.WriteLine("Listen");
+                return command;
             }
             return null;
         }

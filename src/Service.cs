@@ -31,7 +31,7 @@ namespace WindowsGame1
             // get JSON result objects into a string
             string json_str = json.ToString();
             //convert to ByteArray
-            byte[] byte_str = Encoding.ASCII.GetBytes(json_str);
+            byte[] byte_str = Encoding.UTF8.GetBytes(json_str);
             
             //return ByteArray
             return byte_str;

@@ -70,14 +70,13 @@ static class GameServer
         NetworkStream stream = tcp.GetStream();
         new Thread(() =>
         {
-            // One Write a Command, spaced out: the client takes one Command from each Read.
+            // One Write a Command.
             try
             {
                 foreach (byte[] bytes in c.Out.GetConsumingEnumerable())
                 {
                     stream.Write(bytes, 0, bytes.Length);
                     stream.Flush();
-                    Thread.Sleep(30);
                 }
             }
             catch (Exception) { }

@@ -102,6 +102,7 @@ namespace WSOnline.Tests
                 DeckEditScreen d = Editor(g);
                 foreach (var search in searches)
                     Assert.Equal(search.Item2, Search(d, search.Item1));
+                Assert.Equal(16, Search(d, text("txtPower", "eight")).Split(' ').Length);
 
                 Ui.Click(Ui.Find<Button>(d.Manager, "Reset"));
                 Assert.Equal("", Get<TextBox>(d, "txtName").Text);
@@ -115,6 +116,10 @@ namespace WSOnline.Tests
                 Assert.Equal("XX-016", ((Card)Slot(d, 3).Tag).CardNo);
                 Assert.Null(Slot(d, 4).Tag);
                 Assert.False(Slot(d, 4).AllowDragDrop);
+                int decked = Pictures(DeckPanel(d)).Length;
+                Ui.DoubleClick(Slot(d, 4));
+                Ui.RightPress(Slot(d, 4));
+                Assert.Equal(decked, Pictures(DeckPanel(d)).Length);
                 Ui.Click(Ui.Find<Button>(d.Manager, "Next"));
                 Assert.Equal("2/2", page());
                 Ui.Click(Ui.Find<Button>(d.Manager, "Previous"));

@@ -1,3 +1,7 @@
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using System.Text.RegularExpressions;
 using Microsoft.Xna.Framework.Media;
 using TomShane.Neoforce.Controls;
@@ -56,6 +60,28 @@ namespace WSOnline.Tests
                 Assert.Equal("Resources/avatar/ws-ava", Get<PictureBox>(g.mLoginScreen, "avatar").Image.Name);
                 Assert.True(Ui.Find<Button>(g.Manager, "OFFLINE").Visible);
             });
+        }
+
+        [Fact]
+        public void A2_ServerLink_ReadsEachCommandWhole_WhenTcpJoinsOrSplitsThem()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            ServerConnect server = new ServerConnect();
+            using (var tcp = new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port) { ReceiveTimeout = 5000 })
+            using (Socket other = listener.AcceptSocket())
+            {
+                server.serverStream = tcp.GetStream();
+                byte[] one = new Command(CommandCode.CheckRoom, 7).Serialize(), two = new Command(CommandCode.Get_Room_Player, "x").Serialize();
+                other.Send(one.Concat(two).ToArray());
+                Assert.Equal(7, server.getHostResponse().Int_Value);
+                Assert.Equal("x", server.getHostResponse().String_Value);
+                other.Send(one.Take(10).ToArray());
+                new Thread(() => { Thread.Sleep(300); other.Send(one.Skip(10).ToArray()); }).Start();
+                Assert.Equal(7, server.getHostResponse().Int_Value);
+            }
+            server.closeConnection();
+            listener.Stop();
         }
     }
 }

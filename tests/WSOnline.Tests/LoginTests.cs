@@ -62,7 +62,7 @@ namespace WSOnline.Tests
             try
             {
                 host.Do(g => Ui.Click(Get<Button>(g.mLoginScreen, "btnRegister")));
-                for (int i = 0; i < 300 && !File.Exists(opened); i++)
+                for (int i = 0; i < 300 && !(File.Exists(opened) && File.ReadAllText(opened).EndsWith("\n")); i++)
                     System.Threading.Thread.Sleep(50);
                 Assert.Equal("https://community.example/register\n", File.ReadAllText(opened));
             }
@@ -96,7 +96,12 @@ namespace WSOnline.Tests
         {
             using (var bob = new Peer(host.Bob, 2))
             {
-                host.Do(g => Get<ComboBox>(g.mLoginScreen, "cbbRoom").ItemIndex = 2);
+                host.Do(g =>
+                {
+                    Ui.Click(Ui.Button(Get<Panel>(g.mLoginScreen, "roomSelectPanel"), "OK"));
+                    Assert.False(Get<Panel>(g.mLoginScreen, "menuPanel").Visible);
+                    Get<ComboBox>(g.mLoginScreen, "cbbRoom").ItemIndex = 2;
+                });
                 host.Until(g => Get<Label>(g.mLoginScreen, "lbRoomStatus").Text == "1/100");
                 host.Do(g =>
                 {
@@ -157,6 +162,10 @@ namespace WSOnline.Tests
                 Ui.Click(Ui.Find<Button>(g.Manager, "FIND GAME"));
                 Assert.Same(g.mLobbyScreen, g.mCurrentScreen);
                 Assert.Same(g.mLobbyScreen.Manager, g.Manager);
+            });
+            host.Until(g => Players(g.mLobbyScreen).Contains(host.Alice));
+            host.Do(g =>
+            {
                 Ui.Click(Ui.Find<Button>(g.Manager, "Back"));
                 Assert.Same(g.mLoginScreen, g.mCurrentScreen);
                 Assert.True(Get<Panel>(g.mLoginScreen, "menuPanel").Visible);
