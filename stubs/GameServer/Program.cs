@@ -9,7 +9,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -84,17 +83,11 @@ static class GameServer
         lock (clients) clients.Add(c);
         try
         {
-            byte[] buffer = new byte[1048576];
-            int n;
-            while ((n = stream.Read(buffer, 0, buffer.Length)) > 0)
+            // One whole Command at a time, however TCP splits or joins them, until the client leaves.
+            while (true)
             {
-                // A client may send two Commands close together: read each of them.
-                MemoryStream ms = new MemoryStream(buffer, 0, n);
-                while (ms.Position < n)
-                {
-                    Command command = (Command)new BinaryFormatter().Deserialize(ms);
-                    lock (clients) Handle(c, command);
-                }
+                Command command = new Command(stream);
+                lock (clients) Handle(c, command);
             }
         }
         catch (Exception e)
