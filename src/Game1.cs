@@ -202,7 +202,7 @@ namespace WindowsGame1
             }
         }
 
-        private void On_Mouse_Hover_Dispatvher()
+        private void On_Mouse_Hover_Dispatcher()
         {
             Rectangle screenRect = new Rectangle(0, 0, window_width, window_height);
 
@@ -237,7 +237,7 @@ namespace WindowsGame1
                     mCurrentScreen.OnKeysUp(justUpKeys.ToArray());
         }
 
-        #region getter_setter
+        #region Constructor
         public Game1()
         {
             graphics = new GraphicsDeviceManager(this);
@@ -351,7 +351,7 @@ namespace WindowsGame1
             Event_Raiser_Delegate += On_Middle_Mouse_Down_Dispatcher;
             Event_Raiser_Delegate += On_Mouse_Scroll_Dispatcher;
             Event_Raiser_Delegate += On_Mouse_Move_Dispatcher;
-            Event_Raiser_Delegate += On_Mouse_Hover_Dispatvher;
+            Event_Raiser_Delegate += On_Mouse_Hover_Dispatcher;
             Event_Raiser_Delegate += On_Keys_Pressed_Dispatcher;
             Event_Raiser_Delegate += On_Keys_Down_Dispatcher;
             Event_Raiser_Delegate += On_Keys_Up_Dispatcher;
@@ -382,7 +382,7 @@ namespace WindowsGame1
             manager.TargetFrames = 60;
             manager.Initialize();
             Manager.RenderTarget = CreateRenderTarget();
-            Manager.Input.InputOffset = new InputOffset(0, 0, (float)Manager.ScreenWidth / (float)Manager.TargetWidth, (float)Manager.ScreenHeight / (float)Manager.TargetHeight);
+            Manager.Input.InputOffset = new InputOffset(0, 0, (float)Manager.ScreenWidth / Manager.TargetWidth, (float)Manager.ScreenHeight / Manager.TargetHeight);
 
             // Create a new SpriteBatch, which can be used to draw textures.
             spriteBatch = new SpriteBatch(GraphicsDevice);
@@ -431,7 +431,7 @@ namespace WindowsGame1
 
         public void DeckEditScreenEvent(Object obj, SivEventArgs e)
         {
-            if (e.Command_code == (decimal)CommandCode.End_Game)
+            if (e.Command_code == (int)CommandCode.End_Game)
             {
                 mCurrentScreen = mLoginScreen;
                 mCurrentScreen.Start(new Command(CommandCode.Start_Game));
@@ -444,14 +444,14 @@ namespace WindowsGame1
 
         public void LobbyScreenEvent(Object obj, SivEventArgs e)
         {
-            if (e.Command_code == (decimal)CommandCode.End_Game)
+            if (e.Command_code == (int)CommandCode.End_Game)
             {
                 mCurrentScreen.End(new Command(CommandCode.Start_Game));
                 mCurrentScreen = mLoginScreen;
                 mCurrentScreen.Start(new Command(CommandCode.Start_Game));
             }
 
-            if (e.Command_code == (decimal)CommandCode.Done_Process)
+            if (e.Command_code == (int)CommandCode.Done_Process)
             {
                 string player_name = (string)e.Data;
                 String player_deck = mLobbyScreen.deckName;
@@ -464,14 +464,14 @@ namespace WindowsGame1
 
         public void LoginScreenEvent(Object obj, SivEventArgs e)
         {
-            if (e.Command_code == (decimal)CommandCode.End_Game)
+            if (e.Command_code == (int)CommandCode.End_Game)
             {
                 mCurrentScreen.End(new Command(CommandCode.Start_Game));
                 mCurrentScreen = mLobbyScreen;
                 mCurrentScreen.Start(new Command(CommandCode.Start_Game));
                 return;
             }
-            if (e.Command_code == (decimal)CommandCode.Done_Process)
+            if (e.Command_code == (int)CommandCode.Done_Process)
             {
                 mCurrentScreen = mDeckEditScreen;
                 mLoginScreen.End(new Command(CommandCode.Start_Game));
@@ -502,7 +502,7 @@ namespace WindowsGame1
         public void CheckUpdate()
         {
 
-            string it = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            string currentVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
             try
             {
@@ -534,16 +534,16 @@ namespace WindowsGame1
                 string updateLinkInfo = updateLinkInfoNode[0].InnerText;
 
                 // Check to see if the updater itself needs an update
-                FileVersionInfo FVI = FileVersionInfo.GetVersionInfo(AppContext.BaseDirectory + "/Update.exe");
-                string updateV = FVI.ProductVersion;
+                FileVersionInfo updaterInfo = FileVersionInfo.GetVersionInfo(AppContext.BaseDirectory + "/Update.exe");
+                string updaterVersion = updaterInfo.ProductVersion;
 
-                int updateResult = new Version(updateVersionInfo).CompareTo(new Version(updateV));
+                int updateResult = new Version(updateVersionInfo).CompareTo(new Version(updaterVersion));
                 if (updateResult == 1)
                 {
                     webClient.DownloadFile(updateURL, @"" + AppContext.BaseDirectory + "\\Update.exe");
                 }
 
-                int result = new Version(versionInfo).CompareTo(new Version(it));
+                int result = new Version(versionInfo).CompareTo(new Version(currentVersion));
 
                 if (result == 1)
                 {
@@ -579,7 +579,7 @@ namespace WindowsGame1
             INatDevice device = e.Device;
 
             device.DeletePortMapAsync(
-                new Mapping(Protocol.Tcp, 43000, 43000));
+                new Mapping(Protocol.Tcp, mainPort, mainPort));
 
         }
 
@@ -592,11 +592,11 @@ namespace WindowsGame1
 
             INatDevice device = e.Device;
 
-            Mapping m2 = new Mapping(Protocol.Tcp, 43000, 43000, 0, "WS Battle");
-            Mapping m3 = new Mapping(Protocol.Udp, 43000, 43000, 0, "WS Battle");
+            Mapping tcpMapping = new Mapping(Protocol.Tcp, mainPort, mainPort, 0, "WS Battle");
+            Mapping udpMapping = new Mapping(Protocol.Udp, mainPort, mainPort, 0, "WS Battle");
 
-            device.CreatePortMapAsync(m2);
-            device.CreatePortMapAsync(m3);
+            device.CreatePortMapAsync(tcpMapping);
+            device.CreatePortMapAsync(udpMapping);
 
         }
 
