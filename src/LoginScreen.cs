@@ -55,7 +55,7 @@ namespace WindowsGame1
 		}
 
 		private GameState gameState;
-		private GameState GameState1
+		private GameState CurrentState
 		{
 			get { return gameState; }
 			set
@@ -190,13 +190,13 @@ namespace WindowsGame1
 			roomSelectPanel.Visible = false;
 			Manager.Add(roomSelectPanel);
 
-			NeoLabel lbauxRoomStatus = new NeoLabel(Manager);
-			lbauxRoomStatus.Init();
-			lbauxRoomStatus.Left = 20;
-			lbauxRoomStatus.Top = 80;
-			lbauxRoomStatus.Text = "Status: ";
-			lbauxRoomStatus.TextColor = Color.Black;
-			roomSelectPanel.Add(lbauxRoomStatus);
+			NeoLabel statusLabel = new NeoLabel(Manager);
+			statusLabel.Init();
+			statusLabel.Left = 20;
+			statusLabel.Top = 80;
+			statusLabel.Text = "Status: ";
+			statusLabel.TextColor = Color.Black;
+			roomSelectPanel.Add(statusLabel);
 
 			lbRoomStatus = new NeoLabel(Manager);
 			lbRoomStatus.Init();
@@ -338,7 +338,7 @@ namespace WindowsGame1
 
 			txtUsername.Focused = true ;
 			cnn = new SqlConnection(connectionString);
-			OnKeysDown+=new KeyboardEventHandler(InGameScreen_OnKeysDown);
+			OnKeysDown+=new KeyboardEventHandler(LoginScreen_OnKeysDown);
 		}
 
 		#region Receiver
@@ -349,11 +349,11 @@ namespace WindowsGame1
 			InitializeReceiver();
 			if (main_game.myUser != null)
 			{
-				GameState1 = GameState.Menu; 
+				CurrentState = GameState.Menu; 
 			}
 			else
 			{
-				GameState1 = GameState.Login;
+				CurrentState = GameState.Login;
 				txtUsername.Focused=true;
 			}
 		}
@@ -365,7 +365,7 @@ namespace WindowsGame1
 			server.hostRequest(new Command(CommandCode.Go_To_Lobby));
 			if (waitingThread != Thread.CurrentThread) waitingThread.Join(1000);
 			server = null;
-			GameState1 = GameState.Login;
+			CurrentState = GameState.Login;
 		}
 		private bool StoppedTcp = false;
 		private Thread waitingThread;
@@ -463,7 +463,7 @@ namespace WindowsGame1
 				txtUsername.Text = "";
 				txtPassword.Text = "";
 
-				GameState1 = GameState.ChooseServer;
+				CurrentState = GameState.ChooseServer;
 				return;
 			}
 			else
@@ -516,7 +516,7 @@ namespace WindowsGame1
 
 		private void btnOffline_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
 		{
-			ScreenEvent(this, new SivEventArgs(2));
+			ScreenEvent(this, new SivEventArgs((int)CommandCode.Done_Process));
 		}
 
 		void cbbRoom_ItemIndexChanged(object sender, TomShane.Neoforce.Controls.EventArgs e)
@@ -527,9 +527,9 @@ namespace WindowsGame1
 
 				server.hostRequest(new Command(CommandCode.CheckRoom, roomnum));
 			}
-			catch (Exception theEx)
+			catch (Exception ex)
 			{
-				Console.WriteLine(theEx.ToString());
+				Console.WriteLine(ex.ToString());
 			}
 		}
 
@@ -578,17 +578,17 @@ namespace WindowsGame1
 					main_game.myUser.Room = roomnum;
 					server.hostRequest(new Command(CommandCode.Choose_Room, roomnum));
 				}
-				catch (Exception theEx)
+				catch (Exception ex)
 				{
-					Console.WriteLine(theEx.ToString());
+					Console.WriteLine(ex.ToString());
 				}
-				GameState1 = GameState.Menu;
+				CurrentState = GameState.Menu;
 			}
 		}
 
 		private void btnBack_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
 		{
-			GameState1 = GameState.Login;
+			CurrentState = GameState.Login;
 			main_game.myUser = null;
 			txtPlayerName.Text = "";
 			avatar.Image = Content.Load<Texture2D>("Resources/avatar/ws-ava");
@@ -596,18 +596,18 @@ namespace WindowsGame1
 
 		private void btnStart_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
 		{
-			ScreenEvent(this, new SivEventArgs(1));
+			ScreenEvent(this, new SivEventArgs((int)CommandCode.End_Game));
 		}
 
 		private void btnSelectRoom_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
 		{
 			cbbRoom.ItemIndex = -1;
-			GameState1 = GameState.ChooseServer;
+			CurrentState = GameState.ChooseServer;
 		}
 
 		private void btnEditDeck_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
 		{
-			ScreenEvent(this, new SivEventArgs(2));
+			ScreenEvent(this, new SivEventArgs((int)CommandCode.Done_Process));
 		}
 
 		private void btnQuit_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
@@ -669,9 +669,9 @@ namespace WindowsGame1
 		}
 		private void avatarChooseClick(object sender, TomShane.Neoforce.Controls.EventArgs e)
 		{
-			PictureBox temp = (PictureBox)sender;
-			Window changeAvatar = (Window)temp.Parent.Parent;
-			string newAvatar = temp.Name;
+			PictureBox chosen = (PictureBox)sender;
+			Window changeAvatar = (Window)chosen.Parent.Parent;
+			string newAvatar = chosen.Name;
 			if (main_game.myUser != null)
 			{
 				main_game.myUser.Avatar = newAvatar;
@@ -738,7 +738,7 @@ namespace WindowsGame1
 		}
 
 		#region TestKeyboard
-		private void InGameScreen_OnKeysDown(Keys[] keys)
+		private void LoginScreen_OnKeysDown(Keys[] keys)
 		{
 			foreach (var key in keys)
 			{

@@ -7,8 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using TomShane.Neoforce.Controls;
-
-using TomShane.Neoforce.Controls;
 using System.Net.Sockets;
 using System.Data.SqlClient;
 #endregion
@@ -26,7 +24,7 @@ namespace WindowsGame1
         private string username = "";
         private string connectionString = System.Environment.GetEnvironmentVariable("DB_CONNECTION");
         public SampleScreen(GraphicsDeviceManager graphics, ContentManager Content, SivEventHandler theScreenEvent, Game1 parent, Manager manager)
-            : base("LoginScreen", theScreenEvent, parent, manager)
+            : base("SampleScreen", theScreenEvent, parent, manager)
         {
             BackgroundImage = Content.Load<Texture2D>("Resources/image/miku-bg1");
             // A 1x1 texture can be stretched to cover any rectangle as a flat overlay.
@@ -40,7 +38,7 @@ namespace WindowsGame1
 
             // Loads above use the parameter; the field keeps the manager for later loads.
             this.Content = Content;
-            this.OnKeysDown += new KeyboardEventHandler(this.InGameScreen_OnKeysDown);
+            this.OnKeysDown += new KeyboardEventHandler(this.SampleScreen_OnKeysDown);
         }
 
 
@@ -56,7 +54,7 @@ namespace WindowsGame1
         {
             base.Update(theTime);
         }
-        private void InGameScreen_OnKeysDown(Keys[] keys)
+        private void SampleScreen_OnKeysDown(Keys[] keys)
         {
             foreach (Keys key in keys)
             {
