@@ -71,73 +71,73 @@ namespace WindowsGame1
             cardZoneHighlightTexture = new Texture2D(graphics.GraphicsDevice, 1, 1);
             cardZoneHighlightTexture.SetData(new Color[] { new Color(100, 100, 200, 100) });
 
-            Texture2D avatarBorder = Content.Load<Texture2D>("Resources/graphic/avatar-border") as Texture2D;
+            Texture2D avatarBorder = Content.Load<Texture2D>("Resources/graphic/avatar-border");
             var cardZoneColor = new Color(150, 150, 150, 150);
 
             this.Content = Content;
 
-            var panel = new TomShane.Neoforce.Controls.SideBar(Manager);
-            panel.Init();
-            Manager.Add(panel);
+            var hostPanel = new TomShane.Neoforce.Controls.SideBar(Manager);
+            hostPanel.Init();
+            Manager.Add(hostPanel);
 
-            panel.Top = 80;
-            panel.Left = 70;
-            panel.Width = 700;
-            panel.Height = 420;
+            hostPanel.Top = 80;
+            hostPanel.Left = 70;
+            hostPanel.Width = 700;
+            hostPanel.Height = 420;
 
-            var panel1 = new TomShane.Neoforce.Controls.SideBar(Manager);
-            panel1.Init();
-            Manager.Add(panel1);
+            var userPanel = new TomShane.Neoforce.Controls.SideBar(Manager);
+            userPanel.Init();
+            Manager.Add(userPanel);
 
-            panel1.Top = 80;
-            panel1.Left = 830;
-            panel1.Width = 400;
-            panel1.Height = 400;
+            userPanel.Top = 80;
+            userPanel.Left = 830;
+            userPanel.Width = 400;
+            userPanel.Height = 400;
 
-            var panel2 = new TomShane.Neoforce.Controls.SideBar(Manager);
-            panel2.Init();
-            Manager.Add(panel2);
+            var hostingPanel = new TomShane.Neoforce.Controls.SideBar(Manager);
+            hostingPanel.Init();
+            Manager.Add(hostingPanel);
 
-            panel2.Top = 570;
-            panel2.Left = 70;
-            panel2.Width = 500;
-            panel2.Height = 130;
+            hostingPanel.Top = 570;
+            hostingPanel.Left = 70;
+            hostingPanel.Width = 500;
+            hostingPanel.Height = 130;
 
-            var barPanel = new TomShane.Neoforce.Controls.SideBarPanel(Manager);
-            barPanel.Init();
-            Manager.Add(barPanel);
+            var hostBarPanel = new TomShane.Neoforce.Controls.SideBarPanel(Manager);
+            hostBarPanel.Init();
+            Manager.Add(hostBarPanel);
 
-            barPanel.Top = 30;
-            barPanel.Left = 70;
-            barPanel.Width = panel.Width;
-            barPanel.Height = 50;
+            hostBarPanel.Top = 30;
+            hostBarPanel.Left = 70;
+            hostBarPanel.Width = hostPanel.Width;
+            hostBarPanel.Height = 50;
 
-            var barPanel1 = new TomShane.Neoforce.Controls.SideBarPanel(Manager);
-            barPanel1.Init();
-            Manager.Add(barPanel1);
+            var userBarPanel = new TomShane.Neoforce.Controls.SideBarPanel(Manager);
+            userBarPanel.Init();
+            Manager.Add(userBarPanel);
 
-            barPanel1.Top = 30;
-            barPanel1.Left = panel1.Left;
-            barPanel1.Width = panel1.Width;
-            barPanel1.Height = 50;
+            userBarPanel.Top = 30;
+            userBarPanel.Left = userPanel.Left;
+            userBarPanel.Width = userPanel.Width;
+            userBarPanel.Height = 50;
 
-            panel.BevelBorder = panel1.BevelBorder = TomShane.Neoforce.Controls.BevelBorder.All;
-            panel.BevelStyle = panel1.BevelStyle = TomShane.Neoforce.Controls.BevelStyle.Etched;
-            panel.BevelMargin = panel1.BevelMargin = 1;
+            hostPanel.BevelBorder = userPanel.BevelBorder = TomShane.Neoforce.Controls.BevelBorder.All;
+            hostPanel.BevelStyle = userPanel.BevelStyle = TomShane.Neoforce.Controls.BevelStyle.Etched;
+            hostPanel.BevelMargin = userPanel.BevelMargin = 1;
 
-            TomShane.Neoforce.Controls.TextBox roomList = new TomShane.Neoforce.Controls.TextBox(Manager);
-            roomList.Init();
-            Manager.Add(roomList);
+            TomShane.Neoforce.Controls.TextBox gamesLabel = new TomShane.Neoforce.Controls.TextBox(Manager);
+            gamesLabel.Init();
+            Manager.Add(gamesLabel);
 
-            roomList.Top = 30;
-            roomList.Left = 90;
-            roomList.DrawBorders = false;
-            roomList.Text = "List of Games";
-            roomList.Font = Content.Load<SpriteFont>("Resources/font/Tahoma_20_Bold");
-            roomList.Width = 400;
-            roomList.Height = 50;
-            roomList.Passive = true;
-            roomList.TextColor = Color.LightGray;
+            gamesLabel.Top = 30;
+            gamesLabel.Left = 90;
+            gamesLabel.DrawBorders = false;
+            gamesLabel.Text = "List of Games";
+            gamesLabel.Font = Content.Load<SpriteFont>("Resources/font/Tahoma_20_Bold");
+            gamesLabel.Width = 400;
+            gamesLabel.Height = 50;
+            gamesLabel.Passive = true;
+            gamesLabel.TextColor = Color.LightGray;
 
             TomShane.Neoforce.Controls.TextBox pendingLabel = new TomShane.Neoforce.Controls.TextBox(Manager);
             pendingLabel.Init();
@@ -261,9 +261,9 @@ namespace WindowsGame1
             lb = new ListBox(Manager);
             lb.Init();
 
-            panel.Add(lb);
-            lb.Width = panel.Width - 5;
-            lb.Height = panel.Height - 5;
+            hostPanel.Add(lb);
+            lb.Width = hostPanel.Width - 5;
+            lb.Height = hostPanel.Height - 5;
             lb.Margins = new TomShane.Neoforce.Controls.Margins(10, 10, 0, 0);
             lb.ClientMargins = new TomShane.Neoforce.Controls.Margins(10, 10, 0, 0);
             lb.Color = Color.Transparent;
@@ -273,9 +273,9 @@ namespace WindowsGame1
             userListbox = new ListBox(Manager);
             userListbox.Init();
 
-            panel1.Add(userListbox);
-            userListbox.Width = panel1.Width - 5;
-            userListbox.Height = panel1.Height - 5;
+            userPanel.Add(userListbox);
+            userListbox.Width = userPanel.Width - 5;
+            userListbox.Height = userPanel.Height - 5;
             userListbox.Margins = new TomShane.Neoforce.Controls.Margins(10, 10, 0, 0);
             userListbox.ClientMargins = new TomShane.Neoforce.Controls.Margins(10, 10, 0, 0);
             userListbox.Color = Color.Transparent;
@@ -284,7 +284,7 @@ namespace WindowsGame1
             NeoLabel roomName = new NeoLabel(Manager);
             roomName.Init();
 
-            panel2.Add(roomName);
+            hostingPanel.Add(roomName);
             roomName.Top = 10;
             roomName.Left = 50;
             roomName.Text = "Room Name: ";
@@ -294,7 +294,7 @@ namespace WindowsGame1
             txtHostName = new TomShane.Neoforce.Controls.TextBox(Manager);
             txtHostName.Init();
 
-            panel2.Add(txtHostName);
+            hostingPanel.Add(txtHostName);
             txtHostName.Top = roomName.Top - 3;
             txtHostName.Left = 150;
             txtHostName.Width = 200;
@@ -304,7 +304,7 @@ namespace WindowsGame1
             NeoLabel ipAddress = new NeoLabel(Manager);
             ipAddress.Init();
 
-            panel2.Add(ipAddress);
+            hostingPanel.Add(ipAddress);
             ipAddress.Top = 60;
             ipAddress.Left = 50;
             ipAddress.Text = "Your IP: ";
@@ -314,7 +314,7 @@ namespace WindowsGame1
             txtYourIP = new TomShane.Neoforce.Controls.TextBox(Manager);
             txtYourIP.Init();
 
-            panel2.Add(txtYourIP);
+            hostingPanel.Add(txtYourIP);
             txtYourIP.Top = ipAddress.Top - 3;
             txtYourIP.Left = 150;
             txtYourIP.Width = 200;
@@ -325,7 +325,7 @@ namespace WindowsGame1
             NeoLabel passwordLabel = new NeoLabel(Manager);
             passwordLabel.Init();
 
-            panel2.Add(passwordLabel);
+            hostingPanel.Add(passwordLabel);
             passwordLabel.Top = 35;
             passwordLabel.Left = 50;
             passwordLabel.Text = "Password: ";
@@ -335,7 +335,7 @@ namespace WindowsGame1
             txtPassword = new TomShane.Neoforce.Controls.TextBox(Manager);
             txtPassword.Init();
 
-            panel2.Add(txtPassword);
+            hostingPanel.Add(txtPassword);
             txtPassword.Top = passwordLabel.Top - 3;
             txtPassword.Left = 150;
             txtPassword.Width = 200;
@@ -345,7 +345,7 @@ namespace WindowsGame1
             NeoLabel autoAcceptLabel = new NeoLabel(Manager);
             autoAcceptLabel.Init();
 
-            panel2.Add(autoAcceptLabel);
+            hostingPanel.Add(autoAcceptLabel);
             autoAcceptLabel.Top = 85;
             autoAcceptLabel.Left = 50;
             autoAcceptLabel.Text = "Auto Accept: ";
@@ -355,7 +355,7 @@ namespace WindowsGame1
             cbAutoAccept = new TomShane.Neoforce.Controls.CheckBox(Manager);
             cbAutoAccept.Init();
 
-            panel2.Add(cbAutoAccept);
+            hostingPanel.Add(cbAutoAccept);
             cbAutoAccept.Top = autoAcceptLabel.Top;
             cbAutoAccept.Left = 150;
             cbAutoAccept.Text = "";
@@ -392,21 +392,21 @@ namespace WindowsGame1
             avatar.Image = Content.Load<Texture2D>("Resources/avatar/ws-ava");
             avatar.SizeMode = TomShane.Neoforce.Controls.SizeMode.Zoomed;
 
-            TomShane.Neoforce.Controls.Panel panel3 = new TomShane.Neoforce.Controls.Panel(Manager);
-            Manager.Add(panel3);
-            panel3.Passive = true;
-            panel3.Left = 310;
-            panel3.Top = 25;
-            panel3.Width = 1000;
-            panel3.Height = 50;
-            panel3.BevelBorder = TomShane.Neoforce.Controls.BevelBorder.All;
-            panel3.BevelMargin = 5;
-            panel3.BevelStyle = TomShane.Neoforce.Controls.BevelStyle.Flat;
-            panel3.Color = Color.Transparent;
+            TomShane.Neoforce.Controls.Panel deckPanel = new TomShane.Neoforce.Controls.Panel(Manager);
+            Manager.Add(deckPanel);
+            deckPanel.Passive = true;
+            deckPanel.Left = 310;
+            deckPanel.Top = 25;
+            deckPanel.Width = 1000;
+            deckPanel.Height = 50;
+            deckPanel.BevelBorder = TomShane.Neoforce.Controls.BevelBorder.All;
+            deckPanel.BevelMargin = 5;
+            deckPanel.BevelStyle = TomShane.Neoforce.Controls.BevelStyle.Flat;
+            deckPanel.Color = Color.Transparent;
 
             cbbDeckName = new TomShane.Neoforce.Controls.ComboBox(Manager);
             cbbDeckName.Init();
-            panel3.Add(cbbDeckName);
+            deckPanel.Add(cbbDeckName);
             cbbDeckName.Top = 0;
             cbbDeckName.Left = 280;
             cbbDeckName.Width = 170;
@@ -434,9 +434,9 @@ namespace WindowsGame1
             }
 
 
-            OnRightMouseClick += MenuScreen_OnRightMouseClick;
+            OnRightMouseClick += LobbyScreen_OnRightMouseClick;
 
-            OnKeysDown += InGameScreen_OnKeysDown;
+            OnKeysDown += LobbyScreen_OnKeysDown;
         }
 
         private void cbbDeckName_ItemIndexChanged(object sender, TomShane.Neoforce.Controls.EventArgs e)
@@ -448,7 +448,7 @@ namespace WindowsGame1
             string filename = cbbDeckName.Text + ".dek";
             string folder = "Deck/";
             string path = Path.Combine(folder, filename);
-            if (System.IO.File.Exists(@path))
+            if (System.IO.File.Exists(path))
             {
                 deckName = filename;
             }
@@ -488,8 +488,8 @@ namespace WindowsGame1
         {
             receiverRun = true;
             StoppedTcp = false;
-            ThreadStart ts1 = new ThreadStart(ServerReceiver);
-            waitingThread = new Thread(ts1);
+            ThreadStart start = new ThreadStart(ServerReceiver);
+            waitingThread = new Thread(start);
             waitingThread.Name = "Lobby Receiver";
             waitingThread.Start();
         }
@@ -578,18 +578,17 @@ namespace WindowsGame1
                                     joinDialog.Description.Text = joinningName + " want to join your host...";
                                     joinDialog.Tag = joinningName;
                                     joinDialog.Description.Width = 400;
-                                    TomShane.Neoforce.Controls.Button ok = new TomShane.Neoforce.Controls.Button(Manager);
-                                    ok.Init();
-                                    joinDialog.Add(ok);
-                                    ok.Width = 100;
-                                    ok.Height = 40;
-                                    ok.Top = 80;
-                                    ok.Left = 155;
-                                    ok.Text = "DECLINE";
-                                    ok.Click += (sender, e) =>
+                                    TomShane.Neoforce.Controls.Button decline = new TomShane.Neoforce.Controls.Button(Manager);
+                                    decline.Init();
+                                    joinDialog.Add(decline);
+                                    decline.Width = 100;
+                                    decline.Height = 40;
+                                    decline.Top = 80;
+                                    decline.Left = 155;
+                                    decline.Text = "DECLINE";
+                                    decline.Click += (sender, e) =>
                                     {
                                         TomShane.Neoforce.Controls.Button btn = (TomShane.Neoforce.Controls.Button)sender;
-                                        string tag = (string)btn.Tag;
                                         TomShane.Neoforce.Controls.Dialog parentDiag = (TomShane.Neoforce.Controls.Dialog)btn.Parent.Parent;
                                         parentDiag.Close();
                                         Command newCommand = new Command(CommandCode.Decline_Join, joinningName);
@@ -614,7 +613,7 @@ namespace WindowsGame1
                                         string filename = cbbDeckName.Text + ".dek";
                                         string folder = "Deck/";
                                         string path = Path.Combine(folder, filename);
-                                        if (System.IO.File.Exists(@path))
+                                        if (System.IO.File.Exists(path))
                                         {
                                             deckName = filename;
                                         }
@@ -645,25 +644,25 @@ namespace WindowsGame1
                                 string filename = cbbDeckName.Text + ".dek";
                                 string folder = "Deck/";
                                 string path = Path.Combine(folder, filename);
-                                if (System.IO.File.Exists(@path))
+                                if (System.IO.File.Exists(path))
                                 {
                                     deckName = filename;
                                 }
                                 isHost = false;
                                 ShowLogs("Game Starting...");
-                                ScreenEvent.Invoke(this, new SivEventArgs(2, joinningName));
+                                ScreenEvent.Invoke(this, new SivEventArgs((int)CommandCode.Done_Process, joinningName));
 
                             }
                             else if (command.Command_Code == CommandCode.Get_Room_Player)
                             {
                                 userList = (List<string>)command.Data1;
-                                foreach (string rm in userList)
+                                foreach (string player in userList)
                                 {
                                     bool userExist = false;
-                                    foreach (ListBoxItem rmi in userListbox.Items)
+                                    foreach (ListBoxItem playerItem in userListbox.Items)
                                     {
-                                        string playerNameString = rmi.Tag.ToString();
-                                        if (rm == playerNameString)
+                                        string playerNameString = playerItem.Tag.ToString();
+                                        if (player == playerNameString)
                                         {
                                             userExist = true;
                                             break;
@@ -672,8 +671,8 @@ namespace WindowsGame1
                                     }
                                     if (!userExist)
                                     {
-                                        string userString = rm + " - [Lv."+ "1"+"]";
-                                        userListbox.Items.Add(new ListBoxItem(userString, rm));
+                                        string userString = player + " - [Lv."+ "1"+"]";
+                                        userListbox.Items.Add(new ListBoxItem(userString, player));
                                     }
                                 }
                                 for (int i = userListbox.Items.Count - 1; i >= 0; i--)
@@ -692,20 +691,19 @@ namespace WindowsGame1
                                 lock (hostList)
                                 foreach (DictionaryEntry de in hostTable)
                                 {
-                                    string key = (string)de.Key;
                                     Host host = (Host)de.Value;
                                     host.LastTime = System.DateTime.Now;
-                                    bool addToList = false;
+                                    bool roomExist = false;
                                     for (int d = 0; d < lb.Items.Count; d++)
                                     {
                                         Host rm = (Host)lb.Items[d].Tag;
                                         if (rm.HostName == host.HostName)
                                         {
                                             rm.LastTime = System.DateTime.Now;
-                                            addToList = true;
+                                            roomExist = true;
                                         }
                                     }
-                                    if (!addToList)
+                                    if (!roomExist)
                                     {
                                         host.LastTime = System.DateTime.Now;
                                         string PasswordString = "";
@@ -783,8 +781,8 @@ namespace WindowsGame1
         public void Start_Broadcast()
         {
             broadcastRun = true;
-            ThreadStart ts2 = new ThreadStart(sendRoomRequest);
-            broadcastingThread = new Thread(ts2);
+            ThreadStart start = new ThreadStart(sendRoomRequest);
+            broadcastingThread = new Thread(start);
             broadcastingThread.Name = "Lobby Broadcast";
             broadcastingThread.IsBackground = true;
             broadcastingThread.Start();
@@ -877,10 +875,10 @@ namespace WindowsGame1
             {
                 using (Stream stream = File.Open(path, FileMode.Open))
                 {
-                    var aDeck = new BinaryFormatter();
-                    aDeck.Binder = new DeckBinder();
-                    deckList = (List<Card>)aDeck.Deserialize(stream);
-                    deckSideList = (List<Card>)aDeck.Deserialize(stream);
+                    var formatter = new BinaryFormatter();
+                    formatter.Binder = new DeckBinder();
+                    deckList = (List<Card>)formatter.Deserialize(stream);
+                    deckSideList = (List<Card>)formatter.Deserialize(stream);
                 }
             }
             catch (Exception e)
@@ -894,34 +892,33 @@ namespace WindowsGame1
         }
         private Texture2D LoadImage(string path)
         {
-            String gifPath = path.Replace("gif", "data");
+            String dataPath = path.Replace("gif", "data");
             string folder = "Resources/";
-            string fullPath = Path.Combine(folder, gifPath);
-            System.Drawing.Bitmap thisGameImage = (System.Drawing.Bitmap)BinaryToImage(fullPath);
-            Microsoft.Xna.Framework.Graphics.Texture2D tempTexture = null;
-            if (thisGameImage != null)
+            string fullPath = Path.Combine(folder, dataPath);
+            System.Drawing.Bitmap image = (System.Drawing.Bitmap)BinaryToImage(fullPath);
+            Microsoft.Xna.Framework.Graphics.Texture2D texture = null;
+            if (image != null)
             {
                 using (var memoryStream = new MemoryStream())
                 {
-                    thisGameImage.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
+                    image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
                     memoryStream.Seek(0, SeekOrigin.Begin);
-                    tempTexture = Texture2D.FromStream(main_game.GraphicsDevice, memoryStream);
+                    texture = Texture2D.FromStream(main_game.GraphicsDevice, memoryStream);
                 }
             }
 
-            return tempTexture;
+            return texture;
 
         }
         public System.Drawing.Image BinaryToImage(string imagePath)
         {
             try
             {
-                byte[] bytess = File.ReadAllBytes(imagePath);
                 using (Stream stream = File.Open(imagePath, FileMode.Open))
                 {
-                    var aDeck = new BinaryFormatter();
-                    System.Drawing.Image obj = (System.Drawing.Image)aDeck.Deserialize(stream);
-                    return obj;
+                    var formatter = new BinaryFormatter();
+                    System.Drawing.Image image = (System.Drawing.Image)formatter.Deserialize(stream);
+                    return image;
                 }
             }
             catch (Exception e)
@@ -987,8 +984,8 @@ namespace WindowsGame1
                 {
                     if (aHost.Status && aHost.HostIP != main_game.myUser.Ip)
                     {
-                        String buf = "  " + aHost.RoomName + "  [" + aHost.HostName + "]  [" + aHost.HostIP+ "]";
-                        lb.Items.Add(new ListBoxItem(buf, aHost));
+                        String roomString = "  " + aHost.RoomName + "  [" + aHost.HostName + "]  [" + aHost.HostIP+ "]";
+                        lb.Items.Add(new ListBoxItem(roomString, aHost));
                     }
                 }
             }
@@ -1007,8 +1004,8 @@ namespace WindowsGame1
             bool status = true;
             try
             {
-                Command sendingRoomList = new Command(CommandCode.Check_Status);
-                byte[] snd = sendingRoomList.Serialize();
+                Command checkStatus = new Command(CommandCode.Check_Status);
+                byte[] snd = checkStatus.Serialize();
                 TcpClient tcpClient = new TcpClient(ip, port);
                 NetworkStream networkStream = tcpClient.GetStream();
 
@@ -1087,7 +1084,7 @@ namespace WindowsGame1
         }
  
 
-        private void MenuScreen_OnRightMouseClick(MouseState mouseState, MouseState lastMouseState)
+        private void LobbyScreen_OnRightMouseClick(MouseState mouseState, MouseState lastMouseState)
         {
         }
 
@@ -1127,8 +1124,8 @@ namespace WindowsGame1
         }
         void lb_ItemDoubleClick(object sender, TomShane.Neoforce.Controls.EventArgs e)
         {
-                ListBoxItem tempItem = (ListBoxItem)sender;
-                Host host = (Host)tempItem.Tag;
+                ListBoxItem item = (ListBoxItem)sender;
+                Host host = (Host)item.Tag;
                 if (host != null)
                 {
                     String hostIP = host.HostIP;
@@ -1147,15 +1144,15 @@ namespace WindowsGame1
                     dl.Caption.Visible = false;
                     dl.Description.Text = "Joining " + host.RoomName + "'s host...";
                     dl.Description.Width = 400;
-                    TomShane.Neoforce.Controls.Button ok = new TomShane.Neoforce.Controls.Button(Manager);
-                    ok.Init();
-                    dl.Add(ok);
-                    ok.Width = 100;
-                    ok.Height = 40;
-                    ok.Top = 80;
-                    ok.Left = 90;
-                    ok.Text = "CANCEL";
-                    ok.Click += new TomShane.Neoforce.Controls.EventHandler(btnCancelJoinClick);
+                    TomShane.Neoforce.Controls.Button cancel = new TomShane.Neoforce.Controls.Button(Manager);
+                    cancel.Init();
+                    dl.Add(cancel);
+                    cancel.Width = 100;
+                    cancel.Height = 40;
+                    cancel.Top = 80;
+                    cancel.Left = 90;
+                    cancel.Text = "CANCEL";
+                    cancel.Click += new TomShane.Neoforce.Controls.EventHandler(btnCancelJoinClick);
                     Manager.Add(dl);
                     dl.Center();
 
@@ -1178,13 +1175,13 @@ namespace WindowsGame1
         }
         private void btnBack_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
         {
-            ScreenEvent.Invoke(this, new SivEventArgs(1));
+            ScreenEvent.Invoke(this, new SivEventArgs((int)CommandCode.End_Game));
         }
         private void btnRefresh_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
         {
             getPlayerInRoom();
         }
-        private void InGameScreen_OnKeysDown(Keys[] keys)
+        private void LobbyScreen_OnKeysDown(Keys[] keys)
         {
             foreach (Keys key in keys)
             {
