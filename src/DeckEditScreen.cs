@@ -327,13 +327,13 @@ namespace WindowsGame1
             pageMax.Text = "0";
             pageMax.TextColor = Microsoft.Xna.Framework.Color.White;
 
-            NeoLabel lblPage2 = new NeoLabel(Manager);
-            lblPage2.Init();
-            cardSearchPanel.Add(lblPage2);
-            lblPage2.Left = 180;
-            lblPage2.Top = 520;
-            lblPage2.Text = "/";
-            lblPage2.TextColor = Microsoft.Xna.Framework.Color.White;
+            NeoLabel lblPageSeparator = new NeoLabel(Manager);
+            lblPageSeparator.Init();
+            cardSearchPanel.Add(lblPageSeparator);
+            lblPageSeparator.Left = 180;
+            lblPageSeparator.Top = 520;
+            lblPageSeparator.Text = "/";
+            lblPageSeparator.TextColor = Microsoft.Xna.Framework.Color.White;
 
             txtName = new TextBox(Manager);
             txtName.Init();
@@ -593,31 +593,31 @@ namespace WindowsGame1
             cardSearchImg3.Left = cardSearchImg7.Left = cardSearchImg11.Left = 177;
             cardSearchImg4.Left = cardSearchImg8.Left = cardSearchImg12.Left = 257;
 
-            cardSearchImg1.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
-            cardSearchImg2.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
-            cardSearchImg3.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
-            cardSearchImg4.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
-            cardSearchImg5.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
-            cardSearchImg6.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
-            cardSearchImg7.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
-            cardSearchImg8.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
-            cardSearchImg9.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
-            cardSearchImg10.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
-            cardSearchImg11.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
-            cardSearchImg12.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg1_DoubleClick);
+            cardSearchImg1.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg_DoubleClick);
+            cardSearchImg2.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg_DoubleClick);
+            cardSearchImg3.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg_DoubleClick);
+            cardSearchImg4.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg_DoubleClick);
+            cardSearchImg5.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg_DoubleClick);
+            cardSearchImg6.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg_DoubleClick);
+            cardSearchImg7.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg_DoubleClick);
+            cardSearchImg8.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg_DoubleClick);
+            cardSearchImg9.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg_DoubleClick);
+            cardSearchImg10.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg_DoubleClick);
+            cardSearchImg11.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg_DoubleClick);
+            cardSearchImg12.DoubleClick += new TomShane.Neoforce.Controls.EventHandler(cardSearchImg_DoubleClick);
 
-            cardSearchImg1.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg2.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg3.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg4.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg5.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg6.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg7.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg8.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg9.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg10.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg11.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
-            cardSearchImg12.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg1_MousePress);
+            cardSearchImg1.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg_MousePress);
+            cardSearchImg2.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg_MousePress);
+            cardSearchImg3.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg_MousePress);
+            cardSearchImg4.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg_MousePress);
+            cardSearchImg5.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg_MousePress);
+            cardSearchImg6.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg_MousePress);
+            cardSearchImg7.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg_MousePress);
+            cardSearchImg8.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg_MousePress);
+            cardSearchImg9.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg_MousePress);
+            cardSearchImg10.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg_MousePress);
+            cardSearchImg11.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg_MousePress);
+            cardSearchImg12.MousePress += new TomShane.Neoforce.Controls.MouseEventHandler(cardSearchImg_MousePress);
             #endregion
 
             Button btnClear = new Button(Manager);
@@ -634,7 +634,7 @@ namespace WindowsGame1
             btnDelete.Top = 20;
             btnDelete.Left = 850;
             btnDelete.Text = "Delete";
-            btnDelete.Click += new TomShane.Neoforce.Controls.EventHandler(btnLoadDeck_Click);
+            btnDelete.Click += new TomShane.Neoforce.Controls.EventHandler(btnDeleteDeck_Click);
 
             Button btnSave = new Button(Manager);
             btnSave.Init();
@@ -707,15 +707,15 @@ namespace WindowsGame1
             btnSort.Text = "Sort";
             btnSort.Click += new TomShane.Neoforce.Controls.EventHandler(btnSort_Click);
 
-            Button btnPlay = new Button(Manager);
-            btnPlay.Init();
-            Manager.Add(btnPlay);
-            btnPlay.Top = 650;
-            btnPlay.Left = 1010;
-            btnPlay.Width = 200;
-            btnPlay.Height = 50;
-            btnPlay.Text = "Back";
-            btnPlay.Click += new TomShane.Neoforce.Controls.EventHandler(btnPlay_Click);
+            Button btnBack = new Button(Manager);
+            btnBack.Init();
+            Manager.Add(btnBack);
+            btnBack.Top = 650;
+            btnBack.Left = 1010;
+            btnBack.Width = 200;
+            btnBack.Height = 50;
+            btnBack.Text = "Back";
+            btnBack.Click += new TomShane.Neoforce.Controls.EventHandler(btnBack_Click);
 
             try
             {
@@ -738,7 +738,7 @@ namespace WindowsGame1
             //Load kho bai
             btnReset_Click(null, null); // bien source k can su dung, ket qua se la danh sach tat ca cac la bai co trong DB
 
-            OnKeysDown += new KeyboardEventHandler(InGameScreen_OnKeysDown);
+            OnKeysDown += new KeyboardEventHandler(DeckEditScreen_OnKeysDown);
         }
 
         private void cbbDeckName_ItemIndexChanged(object sender, TomShane.Neoforce.Controls.EventArgs e)
@@ -780,7 +780,7 @@ namespace WindowsGame1
                 string pathDatabaseDir = "Database/";
                 string pathCardData = Path.Combine(pathDatabaseDir, "CardData.xml");
                 var deserializer = new XmlSerializer(typeof(List<Card>));
-                using (var reader = new StreamReader(@pathCardData))
+                using (var reader = new StreamReader(pathCardData))
                 listCard = (List<Card>)deserializer.Deserialize(reader);
             }
             catch (Exception)
@@ -899,7 +899,7 @@ namespace WindowsGame1
             string imgDir = "Resources/";
             string imgPath = Path.Combine(imgDir, imgName);
 
-            System.Drawing.Image img = (Bitmap)BinaryToImage(imgPath);
+            System.Drawing.Image img = BinaryToImage(imgPath);
             Texture2D tex = null;
             if (img != null)
             {
@@ -918,12 +918,11 @@ namespace WindowsGame1
         {
             try
             {
-                byte[] imageArray = File.ReadAllBytes(imagePath);
                 using (System.IO.Stream stream = System.IO.File.Open(imagePath, System.IO.FileMode.Open))
                 {
                     var binaryFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                    System.Drawing.Image matrikViewImage = (System.Drawing.Image)binaryFormatter.Deserialize(stream);
-                    return matrikViewImage;
+                    System.Drawing.Image image = (System.Drawing.Image)binaryFormatter.Deserialize(stream);
+                    return image;
                 }
             }
             catch (Exception ex)
@@ -1063,12 +1062,12 @@ namespace WindowsGame1
                     str.Append("Cost:  " + card.CardCost.ToString() + " \n");
                     str.Append("Power:  " + card.CardPower.ToString() + " \n");
                     str.Append("Soul: " + card.CardSoul.ToString() + " \n");
-                    str.Append("Trigger:  " + symbolEncryption(card.CardTrigger) + " \n");
+                    str.Append("Trigger:  " + decodeSymbols(card.CardTrigger) + " \n");
                     str.Append("Traits 1:  " + card.CardTrail1.ToString() + " \n");
                     str.Append("Traits 2:  " + card.CardTrail2.ToString());
 
                     richTextBox1.Text = str.ToString();
-                    richTextBox2.Text = symbolEncryption(card.CardText);
+                    richTextBox2.Text = decodeSymbols(card.CardText);
 
                     //hieu chinh anh to nhet vua vao picturebox
                     detailImg.Image = cf.Texture;
@@ -1105,7 +1104,7 @@ namespace WindowsGame1
         /// </summary>
         /// <param name="text"></param>
         /// <returns></returns>
-        public string symbolEncryption(string text)
+        public string decodeSymbols(string text)
         {
             string intendedString = text;
             try
@@ -1184,7 +1183,7 @@ namespace WindowsGame1
                     }
                     else
                     {
-                        Texture2D temp = LoadImage(searchResult[i + page * 12].CardImg.Replace("gif", "data"));
+                        Texture2D texture = LoadImage(searchResult[i + page * 12].CardImg.Replace("gif", "data"));
                         if (searchResult[i + page * 12].CardType.ToLower() == "climax")
                         {
                             cardSearchImgList[i].RotateFlip = PictureBox.RotateFlipType.Rotate90FlipNone;
@@ -1194,7 +1193,7 @@ namespace WindowsGame1
                             cardSearchImgList[i].RotateFlip = PictureBox.RotateFlipType.RotateFlipNone;
                         }
 
-                        cardSearchImgList[i].Image = temp;
+                        cardSearchImgList[i].Image = texture;
                         cardSearchImgList[i].Tag = searchResult[i + page * 12];
                         cardSearchImgList[i].MouseOver += new TomShane.Neoforce.Controls.MouseEventHandler(card_MouseOver);
                     }
@@ -1359,11 +1358,11 @@ namespace WindowsGame1
             }
         }
 
-        private void MenuScreen_OnRightMouseClick(MouseState mouseState, MouseState lastMouseState)
+        private void DeckEditScreen_OnRightMouseClick(MouseState mouseState, MouseState lastMouseState)
         {
         }
 
-        private void cardSearchImg1_MousePress(object sender, MouseEventArgs e)
+        private void cardSearchImg_MousePress(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButton.Right)
             {
@@ -1373,7 +1372,7 @@ namespace WindowsGame1
             }
         }
 
-        private void cardSearchImg1_DoubleClick(object sender, TomShane.Neoforce.Controls.EventArgs e)
+        private void cardSearchImg_DoubleClick(object sender, TomShane.Neoforce.Controls.EventArgs e)
         {
             PictureBox pb = (PictureBox)sender;
             Card card = (Card)pb.Tag;
@@ -1382,8 +1381,6 @@ namespace WindowsGame1
 
         private void DeckEditScreen_Drag(object sender, MouseEventArgs e)
         {
-            PictureBox pb = (PictureBox)sender;
-            Card card = (Card)pb.Tag;
         }
 
         private void DeckEditScreen_Drop(object sender, MouseEventArgs e)
@@ -1409,7 +1406,6 @@ namespace WindowsGame1
             if (e.Button == MouseButton.Right)
             {
                 PictureBox pb = (PictureBox)sender;
-                Card card = (Card)pb.Tag;
                 if (pb.Parent == deckPanel.ClientArea)
                     RemoveCardFromDeck(pb);
                 else
@@ -1425,8 +1421,8 @@ namespace WindowsGame1
             Card card = (Card)pb.Tag;
 
             Microsoft.Xna.Framework.Point mousePoint = new Microsoft.Xna.Framework.Point(e.State.X, e.State.Y);
-            Microsoft.Xna.Framework.Rectangle rectDeck = cardSearchPanel.AbsoluteRect;
-            if (rectDeck.Contains(mousePoint))
+            Microsoft.Xna.Framework.Rectangle rectSearch = cardSearchPanel.AbsoluteRect;
+            if (rectSearch.Contains(mousePoint))
             {
                 RemoveCardFromSide(pb);
             }
@@ -1444,8 +1440,8 @@ namespace WindowsGame1
             Card card = (Card)pb.Tag;
 
             Microsoft.Xna.Framework.Point mousePoint = new Microsoft.Xna.Framework.Point(e.State.X, e.State.Y);
-            Microsoft.Xna.Framework.Rectangle rectDeck = cardSearchPanel.AbsoluteRect;
-            if (rectDeck.Contains(mousePoint))
+            Microsoft.Xna.Framework.Rectangle rectSearch = cardSearchPanel.AbsoluteRect;
+            if (rectSearch.Contains(mousePoint))
             {
                 RemoveCardFromDeck(pb);
             }
@@ -1478,12 +1474,12 @@ namespace WindowsGame1
             str.Append("Cost:  " + card.CardCost.ToString() + " \n");
             str.Append("Power:  " + card.CardPower.ToString() + " \n");
             str.Append("Soul: " + card.CardSoul.ToString() + " \n");
-            str.Append("Trigger:  " + symbolEncryption(card.CardTrigger) + " \n");
+            str.Append("Trigger:  " + decodeSymbols(card.CardTrigger) + " \n");
             str.Append("Traits 1:  " + card.CardTrail1.ToString() + " \n");
             str.Append("Traits 2:  " + card.CardTrail2.ToString());
 
             richTextBox1.Text = str.ToString();
-            richTextBox2.Text = symbolEncryption(card.CardText);
+            richTextBox2.Text = decodeSymbols(card.CardText);
 
             detailImg.Image = LoadImage(card.CardImg.Replace("gif", "data"));
 
@@ -1636,9 +1632,9 @@ namespace WindowsGame1
             deckSideList.Clear();
         }
 
-        private void btnPlay_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
+        private void btnBack_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
         {
-            ScreenEvent.Invoke(this, new SivEventArgs(1));
+            ScreenEvent.Invoke(this, new SivEventArgs((int)CommandCode.End_Game));
         }
 
         private void btnSort_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
@@ -1646,7 +1642,7 @@ namespace WindowsGame1
             SortDeckAndSide(sortMode.ItemIndex);
         }
 
-        private void btnLoadDeck_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
+        private void btnDeleteDeck_Click(object sender, TomShane.Neoforce.Controls.EventArgs e)
         {
             if (cbbDeckName.Text.Trim() == "")
                 return;
@@ -1688,35 +1684,35 @@ namespace WindowsGame1
         {
             if (cbbDeckName.Text.Trim() == "")
             {
-                Dialog dlgTestConnect = new Dialog(Manager);
-                dlgTestConnect.Init();
-                dlgTestConnect.Top = 200;
-                dlgTestConnect.Left = 500;
-                dlgTestConnect.Width = 300;
-                dlgTestConnect.Height = 200;
-                dlgTestConnect.Movable = true;
-                dlgTestConnect.StayOnTop = true;
-                dlgTestConnect.Focused = true;
-                dlgTestConnect.Resizable = false;
-                dlgTestConnect.Text = "Saving Faile...!";
-                dlgTestConnect.Caption.Visible = false;
-                dlgTestConnect.Description.Text = "Deck name cannot be empty!";
-                dlgTestConnect.Description.Width = 400;
+                Dialog dlgSavingFailed = new Dialog(Manager);
+                dlgSavingFailed.Init();
+                dlgSavingFailed.Top = 200;
+                dlgSavingFailed.Left = 500;
+                dlgSavingFailed.Width = 300;
+                dlgSavingFailed.Height = 200;
+                dlgSavingFailed.Movable = true;
+                dlgSavingFailed.StayOnTop = true;
+                dlgSavingFailed.Focused = true;
+                dlgSavingFailed.Resizable = false;
+                dlgSavingFailed.Text = "Saving Faile...!";
+                dlgSavingFailed.Caption.Visible = false;
+                dlgSavingFailed.Description.Text = "Deck name cannot be empty!";
+                dlgSavingFailed.Description.Width = 400;
 
-                Button btnQuickGoToGame = new Button(Manager);
-                btnQuickGoToGame.Init();
-                dlgTestConnect.Add(btnQuickGoToGame);
-                btnQuickGoToGame.Width = 100;
-                btnQuickGoToGame.Height = 40;
-                btnQuickGoToGame.Top = 80;
-                btnQuickGoToGame.Left = 90;
-                btnQuickGoToGame.Text = "OK";
-                btnQuickGoToGame.Click += new TomShane.Neoforce.Controls.EventHandler(btnSavingFailedClick);
+                Button btnOk = new Button(Manager);
+                btnOk.Init();
+                dlgSavingFailed.Add(btnOk);
+                btnOk.Width = 100;
+                btnOk.Height = 40;
+                btnOk.Top = 80;
+                btnOk.Left = 90;
+                btnOk.Text = "OK";
+                btnOk.Click += new TomShane.Neoforce.Controls.EventHandler(btnSavingFailedClick);
 
-                Manager.Add(dlgTestConnect);
-                btnQuickGoToGame.Focused = true;
-                dlgTestConnect.ShowModal();
-                dlgTestConnect.Center();
+                Manager.Add(dlgSavingFailed);
+                btnOk.Focused = true;
+                dlgSavingFailed.ShowModal();
+                dlgSavingFailed.Center();
 
                 return;
             }
@@ -1747,9 +1743,9 @@ namespace WindowsGame1
         
         #endregion
 
-        #region InGameScreen_OnKeysDown
+        #region DeckEditScreen_OnKeysDown
 
-        private void InGameScreen_OnKeysDown(Keys[] keys)
+        private void DeckEditScreen_OnKeysDown(Keys[] keys)
         {
         }
 
