@@ -591,7 +591,7 @@ namespace WindowsGame1
             chatEnter.Anchor = Anchors.Left | Anchors.Bottom | Anchors.Right;
             chatEnter.Mode = TomShane.Neoforce.Controls.TextBoxMode.Normal;
             chatEnter.TextColor = Microsoft.Xna.Framework.Color.White;
-            chatEnter.KeyDown += new TomShane.Neoforce.Controls.KeyEventHandler(txtMain_KeyDown);
+            chatEnter.KeyDown += new TomShane.Neoforce.Controls.KeyEventHandler(chatEnter_KeyDown);
             chatEnter.Focused = true;
 
             txtLog = new TomShane.Neoforce.Controls.TextBox(this.Manager);
@@ -623,7 +623,7 @@ namespace WindowsGame1
 
                 #endregion
 
-            OnRightMouseClick += new MouseEventHandler(MenuScreen_OnRightMouseClick);
+            OnRightMouseClick += new MouseEventHandler(InGameScreen_OnRightMouseClick);
             OnKeysDown +=new KeyboardEventHandler(InGameScreen_OnKeysDown);
 
         }
@@ -643,9 +643,9 @@ namespace WindowsGame1
             // Set Deck
 
             // Read file from path to create object
-            string data = ((string)command.Data2);
-            string data1 = "Deck/";
-            string path = System.IO.Path.Combine(data1, System.IO.Path.GetFileName(data));
+            string deckName = (string)command.Data2;
+            string folder = "Deck/";
+            string path = System.IO.Path.Combine(folder, System.IO.Path.GetFileName(deckName));
             LoadDeckData(path);
             deckList.Shuffle();
 
@@ -676,11 +676,11 @@ namespace WindowsGame1
         {
             receiverRun = true;
             StoppedTcp = false;
-            ThreadStart cts = delegate()
+            ThreadStart start = delegate()
             {
                 ServerReceiver();
             };
-            waitingThread = new Thread(cts);
+            waitingThread = new Thread(start);
             waitingThread.IsBackground = true;
             waitingThread.Start();
         }
@@ -796,8 +796,8 @@ namespace WindowsGame1
         {
             try
             {
-                string data1 = "Database/";
-                string path = System.IO.Path.Combine(data1, "CardData.xml");
+                string folder = "Database/";
+                string path = System.IO.Path.Combine(folder, "CardData.xml");
 
                 XmlSerializer serializer = new XmlSerializer(typeof(List<Card>));
                 using (StreamReader reader = new StreamReader(path))
@@ -811,7 +811,7 @@ namespace WindowsGame1
 
         private void LoadDeckData(string path)
         {
-            List<Card> choreoList = new List<Card>();
+            List<Card> sideList = new List<Card>();
 
             try
             {
@@ -821,7 +821,7 @@ namespace WindowsGame1
                     var bformatter = new BinaryFormatter();
                     bformatter.Binder = new DeckBinder();
                     this.deckList = (List<Card>)bformatter.Deserialize(stream);
-                    choreoList = (List<Card>)bformatter.Deserialize(stream);
+                    sideList = (List<Card>)bformatter.Deserialize(stream);
 
                 }
             }
@@ -913,21 +913,21 @@ namespace WindowsGame1
         private Texture2D LoadImage(string path)
         {
             string newPath = path.Replace("gif", "data");
-            string a = "Resources/";
-            string localpath = System.IO.Path.Combine(a, newPath);
+            string folder = "Resources/";
+            string localpath = System.IO.Path.Combine(folder, newPath);
             System.Drawing.Bitmap image = (System.Drawing.Bitmap)BinaryToImage(localpath);
-            Texture2D tempTex2D = null;
+            Texture2D texture = null;
             if (image != null)
             {
                 using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
                 {
                     image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
                     stream.Seek(0, SeekOrigin.Begin);
-                    tempTex2D = Texture2D.FromStream(this.main_game.GraphicsDevice, stream);
+                    texture = Texture2D.FromStream(this.main_game.GraphicsDevice, stream);
                 }  
                 image.Dispose();
             }
-            return tempTex2D;
+            return texture;
         }
 
         /// <summary>
@@ -939,8 +939,6 @@ namespace WindowsGame1
         {
             try
             {
-                byte[] data = System.IO.File.ReadAllBytes(imagePath);
-
                 using (Stream stream = File.Open(imagePath, FileMode.Open))
                 {
                     var bformatter = new BinaryFormatter();
@@ -1003,7 +1001,7 @@ namespace WindowsGame1
             }
         }
 
-        private void RefeshStock()
+        private void RefreshStock()
         {
             float stockDrawOrder = 0.40f;
             float distance = 20;
@@ -1059,12 +1057,12 @@ namespace WindowsGame1
                     builder.Append("Cost:  " + card.CardCost.ToString() + " \n");
                     builder.Append("Power:  " + card.CardPower.ToString() + " \n");
                     builder.Append("Soul: " + card.CardSoul.ToString() + " \n");
-                    builder.Append("Trigger:  " + symbolEncryption(card.CardTrigger) + " \n");
+                    builder.Append("Trigger:  " + decodeSymbols(card.CardTrigger) + " \n");
                     builder.Append("Traits 1:  " + card.CardTrail1.ToString() + " \n");
                     builder.Append("Traits 2:  " + card.CardTrail2.ToString());
 
                     richTextBox1.Text = builder.ToString();
-                    richTextBox2.Text = symbolEncryption(card.CardText);
+                    richTextBox2.Text = decodeSymbols(card.CardText);
                     detailImg.Image = cf.Texture;
                     if (cf.Texture.Bounds.Width > cf.Texture.Bounds.Height)
                     {
@@ -1097,7 +1095,7 @@ namespace WindowsGame1
         /// </summary>
         /// <param name="text">card description</param>
         /// <returns>New description with symbols replaced</returns>
-        public String symbolEncryption(String text)
+        public String decodeSymbols(String text)
         {
             // check if the data from database null
             String newString = text;
@@ -1399,7 +1397,7 @@ namespace WindowsGame1
         private void deck_DoubleClick(object sender, FormEventData e)
         {
             if (cardDeckImage.Count == 0) return;
-            CardForm cf = (CardForm)cardDeckImage.Last();
+            CardForm cf = cardDeckImage.Last();
             cardDeckImage.RemoveAt(cardDeckImage.Count - 1);
             To_Hand(cf);
         }
@@ -1413,14 +1411,14 @@ namespace WindowsGame1
 
             if (mi.Text == "Draw")
             {
-                CardForm cf = (CardForm)cardDeckImage.Last();
+                CardForm cf = cardDeckImage.Last();
                 cardDeckImage.RemoveAt(cardDeckImage.Count - 1);
                 To_Hand(cf);
             }
 
             if (mi.Text == "Concentrate")
             {
-                CardForm cf = (CardForm)cardDeckImage.Last();
+                CardForm cf = cardDeckImage.Last();
                 cardDeckImage.RemoveAt(cardDeckImage.Count - 1);
                 To_WaitingRoom(cf);
             }
@@ -1434,13 +1432,13 @@ namespace WindowsGame1
 
             if (mi.Text == "Trigger")
             {
-                CardForm cf = (CardForm)cardDeckImage.Last();
+                CardForm cf = cardDeckImage.Last();
                 cardDeckImage.RemoveAt(cardDeckImage.Count - 1);
                 cf.FaceUp = true;
 
                 Action callback = delegate
                 {
-                    TimerCallback callback2 = delegate(Object state)
+                    TimerCallback timerCallback = delegate(Object state)
                     {
 
                         cf.FaceUp = false;
@@ -1451,7 +1449,7 @@ namespace WindowsGame1
                         timer.Dispose();
                     };
 
-                    Timer waitTimer = new Timer(callback2);
+                    Timer waitTimer = new Timer(timerCallback);
                     waitTimer.Change(2000, 0);
                 };
                 cf.MoveBySpeed(590f, 360f, 1000, callback);
@@ -1465,14 +1463,14 @@ namespace WindowsGame1
 
             if (mi.Text == "Reveal Top")
             {
-                CardForm cf = (CardForm)cardDeckImage.Last();
+                CardForm cf = cardDeckImage.Last();
                 float x = cf.Rect.X;
                 float y = cf.Rect.Y;
                 cf.FaceUp = true;
 
                 Action callback = delegate
                 {
-                    TimerCallback callback2 = delegate(Object state)
+                    TimerCallback timerCallback = delegate(Object state)
                     {
 
                         cf.FaceUp = false;
@@ -1482,7 +1480,7 @@ namespace WindowsGame1
                         timer.Dispose();
                     };
 
-                    Timer waitTimer = new Timer(callback2);
+                    Timer waitTimer = new Timer(timerCallback);
                     waitTimer.Change(2000, 0);
                 };
                 cf.MoveBySpeed(590f, 360f, 1000, callback);
@@ -1491,14 +1489,14 @@ namespace WindowsGame1
 
             if (mi.Text == "To Stock")
             {
-                CardForm cf = (CardForm)cardDeckImage.Last();
+                CardForm cf = cardDeckImage.Last();
                 cardDeckImage.RemoveAt(cardDeckImage.Count - 1);
                 To_Stock(cf);
             }
 
             if (mi.Text == "To Clock")
             {
-                CardForm cf = (CardForm)cardDeckImage.Last();
+                CardForm cf = cardDeckImage.Last();
                 cardDeckImage.RemoveAt(cardDeckImage.Count - 1);
                 To_Clock(cf);
             }
@@ -1634,7 +1632,7 @@ namespace WindowsGame1
 
             if (mi.Text == "Pay Cost")
             {
-                cf = (CardForm)cardStockImage.Last();
+                cf = cardStockImage.Last();
                 cardStockImage.Remove(cf);
                 To_WaitingRoom(cf);
             }
@@ -1646,7 +1644,7 @@ namespace WindowsGame1
                 To_WaitingRoom(cf);
             }
 
-            RefeshStock();
+            RefreshStock();
 
         }
 
@@ -1700,7 +1698,7 @@ namespace WindowsGame1
             }
             else if (mi.Text == "Return Top To Library")
             {
-                CardForm cf = (CardForm)cardWRImage.Last();
+                CardForm cf = cardWRImage.Last();
                 cardWRImage.RemoveAt(cardWRImage.Count - 1);
                 Action callback = delegate
                 {
@@ -1723,7 +1721,7 @@ namespace WindowsGame1
         private void ChooseStage_OnClick(object sender, FormEventData e)
         {
             Image Stage = (Image)sender;
-            CardForm temp = (CardForm)Stage.Value;
+            CardForm stageCard = (CardForm)Stage.Value;
 
             foreach (Image theStage in stageList)
             {
@@ -1741,16 +1739,16 @@ namespace WindowsGame1
             //Change
             if (Stage.Value != null)
             {
-                temp = (CardForm)Stage.Value;
-                To_WaitingRoom(temp);
+                stageCard = (CardForm)Stage.Value;
+                To_WaitingRoom(stageCard);
                 Stage.Value = processingCard;
                 To_Stage(processingCard, Stage);
             }
             else
             {
                 Stage.Value = processingCard;
-                temp = (CardForm)Stage.Value;
-                To_Stage(temp, Stage);
+                stageCard = (CardForm)Stage.Value;
+                To_Stage(stageCard, Stage);
             }
         }
 
@@ -1765,7 +1763,7 @@ namespace WindowsGame1
 
             OnRightMouseClick -= CancelChooseStage_OnClick;
         }
-        private void txtMain_KeyDown(object sender, TomShane.Neoforce.Controls.KeyEventArgs e)
+        private void chatEnter_KeyDown(object sender, TomShane.Neoforce.Controls.KeyEventArgs e)
         {
             string strMsg = chatEnter.Text;
             //Press Enter
@@ -1825,7 +1823,7 @@ namespace WindowsGame1
             ContextMenu.Hide();
         }
 
-        private void MenuScreen_OnRightMouseClick(MouseState mouseState, MouseState lastMouseState)
+        private void InGameScreen_OnRightMouseClick(MouseState mouseState, MouseState lastMouseState)
         {
         }
 
@@ -1854,12 +1852,12 @@ namespace WindowsGame1
             builder.Append("Cost:  " + card.CardCost.ToString() + " \n");
             builder.Append("Power:  " + card.CardPower.ToString() + " \n");
             builder.Append("Soul: " + card.CardSoul.ToString() + " \n");
-            builder.Append("Trigger:  " + symbolEncryption(card.CardTrigger) + " \n");
+            builder.Append("Trigger:  " + decodeSymbols(card.CardTrigger) + " \n");
             builder.Append("Traits 1:  " + card.CardTrail1.ToString() + " \n");
             builder.Append("Traits 2:  " + card.CardTrail2.ToString());
 
             richTextBox1.Text = builder.ToString();
-            richTextBox2.Text = symbolEncryption(card.CardText);
+            richTextBox2.Text = decodeSymbols(card.CardText);
             detailImg.Image = cf.Texture;
             if (cf.Texture.Bounds.Width > cf.Texture.Bounds.Height)
             {
@@ -1980,7 +1978,7 @@ namespace WindowsGame1
             }
             Action callback = delegate
             {
-                RefeshStock();
+                RefreshStock();
             };
             cf.FaceUp = false;
             cf.RotateFlip = CardForm.RotateFlipType.Rotate270FlipNone;
@@ -2081,12 +2079,12 @@ namespace WindowsGame1
             Action callback = delegate
             {
                 int i = 0;
-                foreach (CardForm CF in cardDeckImage)
+                foreach (CardForm deckCard in cardDeckImage)
                 {
-                    CF.Rect.X = myDeck.Rect.X + i / 6;
-                    CF.Rect.Y = myDeck.Rect.Y - i / 6;
-                    CF.DrawOrder = 0.4f - 0.0001f * i;
-                    CF.FaceUp = false;
+                    deckCard.Rect.X = myDeck.Rect.X + i / 6;
+                    deckCard.Rect.Y = myDeck.Rect.Y - i / 6;
+                    deckCard.DrawOrder = 0.4f - 0.0001f * i;
+                    deckCard.FaceUp = false;
                     i++;
 
                 }
@@ -2098,9 +2096,9 @@ namespace WindowsGame1
         {
             if (myClimax.Value != null)
             {
-                CardForm tempCF = (CardForm)myClimax.Value;
-                tempCF.RotateFlip = CardForm.RotateFlipType.RotateFlipNone;
-                To_WaitingRoom(tempCF);
+                CardForm oldClimax = (CardForm)myClimax.Value;
+                oldClimax.RotateFlip = CardForm.RotateFlipType.RotateFlipNone;
+                To_WaitingRoom(oldClimax);
             }
             myClimax.Value = cf;
 
@@ -2116,7 +2114,7 @@ namespace WindowsGame1
             Action callback = delegate
             {
                 //Only displayed for a short time
-                TimerCallback callback2 = delegate(Object state)
+                TimerCallback timerCallback = delegate(Object state)
                 {
                     lock (this)
                     To_WaitingRoom(cf);
@@ -2124,7 +2122,7 @@ namespace WindowsGame1
                     timer.Dispose();
                 };
 
-                Timer waitTimer = new Timer(callback2);
+                Timer waitTimer = new Timer(timerCallback);
                 waitTimer.Change(2000, 0);
 
             };
@@ -2154,12 +2152,12 @@ namespace WindowsGame1
 
             Action callback = delegate
             {
-                Shuffle_Deck_Animation_2(times);
+                Shuffle_Deck_Animation_Back(times);
             };
             cardDeckImage[times].MoveBySpeed(newX, cardDeckImage[times].Rect.Y, 1000, callback);
         }
 
-        private void Shuffle_Deck_Animation_2(int times)
+        private void Shuffle_Deck_Animation_Back(int times)
         {
             if (times == cardDeckImage.Count)
                 return;
@@ -2175,7 +2173,7 @@ namespace WindowsGame1
         {
             if (cardWRImage.Count > 0)
             {
-                CardForm cf = (CardForm)cardWRImage.Last();
+                CardForm cf = cardWRImage.Last();
                 cardWRImage.RemoveAt(cardWRImage.Count - 1);
 
                 Action callback = delegate
