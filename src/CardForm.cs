@@ -134,13 +134,13 @@ namespace WindowsGame1
         private void Draw_Horizontal_Line(SpriteBatch sb, float y)
         {
             My_Extension.Draw(sb, Game1.whiteTexture,
-                new RectangleF(Rect.X - BorderWidth, y, (float)Rect.Width + BorderWidth * 2, BorderWidth), Source_Rectangle,
+                new RectangleF(Rect.X - BorderWidth, y, Rect.Width + BorderWidth * 2, BorderWidth), Source_Rectangle,
                 BorderColor, Rotation, Origin, effects, DrawOrder);
         }
         private void Draw_Vertical_Line(SpriteBatch sb, float x)
         {
             My_Extension.Draw(sb, Game1.whiteTexture,
-                 new RectangleF(x, Rect.Y - BorderWidth, BorderWidth, (float)Rect.Height + BorderWidth * 2), Source_Rectangle,
+                 new RectangleF(x, Rect.Y - BorderWidth, BorderWidth, Rect.Height + BorderWidth * 2), Source_Rectangle,
                  BorderColor, Rotation, Origin, effects, DrawOrder);
         }
         public override void Draw(SpriteBatch spriteBatch, GameTime gameTime)
@@ -192,10 +192,10 @@ namespace WindowsGame1
                     {
                         if(RotateFlip == RotateFlipType.RotateFlipNone || RotateFlip == RotateFlipType.Rotate180FlipNone)
                         {
-                            float Rotation2 = MathHelper.Pi / 2;
+                            float climaxRotation = MathHelper.Pi / 2;
                             My_Extension.Draw(spriteBatch, texture, new RectangleF(
                                 Rect.X + Rect.Width, Rect.Y, Rect.Height, Rect.Width), Source_Rectangle,
-                                color, Rotation2, Origin, Scale, effects, DrawOrder);
+                                color, climaxRotation, Origin, Scale, effects, DrawOrder);
                         } else {
                             main_rec.X = Rect.X;
                             main_rec.Y = Rect.Y;
@@ -223,19 +223,19 @@ namespace WindowsGame1
                 {                                        
                     My_Extension.Draw(spriteBatch, Game1.whiteTexture,
                          new RectangleF(temp_rec.X - BorderWidth, temp_rec.Y - BorderWidth,
-                             (float)temp_rec.Width + BorderWidth * 2, BorderWidth), Source_Rectangle,
+                             temp_rec.Width + BorderWidth * 2, BorderWidth), Source_Rectangle,
                          BorderColor, 0, Origin, effects, DrawOrder);
                     My_Extension.Draw(spriteBatch, Game1.whiteTexture,
                          new RectangleF(temp_rec.X - BorderWidth, temp_rec.Y + temp_rec.Height,
-                             (float)temp_rec.Width + BorderWidth * 2, BorderWidth), Source_Rectangle,
+                             temp_rec.Width + BorderWidth * 2, BorderWidth), Source_Rectangle,
                          BorderColor, 0, Origin, effects, DrawOrder);
                     My_Extension.Draw(spriteBatch, Game1.whiteTexture,
                          new RectangleF(temp_rec.X - BorderWidth, temp_rec.Y - BorderWidth,
-                             BorderWidth, (float)temp_rec.Height + BorderWidth * 2), Source_Rectangle,
+                             BorderWidth, temp_rec.Height + BorderWidth * 2), Source_Rectangle,
                          BorderColor, 0, Origin, effects, DrawOrder);
                     My_Extension.Draw(spriteBatch, Game1.whiteTexture,
                          new RectangleF(temp_rec.X + temp_rec.Width, temp_rec.Y - BorderWidth,
-                             BorderWidth, (float)temp_rec.Height + BorderWidth * 2), Source_Rectangle,
+                             BorderWidth, temp_rec.Height + BorderWidth * 2), Source_Rectangle,
                          BorderColor, 0, Origin, effects, DrawOrder);
                 }
             }

@@ -38,7 +38,7 @@ namespace WindowsGame1
         }
         public void hostRequest(Command cm)
         {
-            if (this != null && connectStatus != false)
+            if (connectStatus != false)
             {
                 byte[] buff = cm.Serialize();
                 serverStream.Write(buff, 0, buff.Length);
@@ -56,7 +56,7 @@ namespace WindowsGame1
         }
         public Command getHostResponse()
         {
-            if (this != null && connectStatus != false)
+            if (connectStatus != false)
             {
                 // Reads one whole Command, however TCP splits or joins them; a screen's receiver that
                 // is still reading when the next one starts takes its turn.
